@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum OSNotificationPermission {
+    NotDetermined = 0,
+    Denied,
+    Authorized,
+}

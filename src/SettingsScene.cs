@@ -1,0 +1,277 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnitySocial;
+
+public class SettingsScene : MonoBehaviour
+{
+    public GameObject SettingsScreen;
+    public GameObject MoreGamesScreen;
+    public GameObject MoreAppsButton;
+    public GameObject CreditsScreen;
+    public GameObject LegalScreen;
+    public GameObject DebugScreen;
+    public GameObject BackButton;
+    public Text VersionNumber;
+
+    public Image difficultyImage;
+    public Sprite difficultyEasyImage;
+    public Sprite difficultyHardImage;
+
+    public Image soundImg;
+    public Sprite soundOn;
+    public Sprite soundOff;
+
+    public GameObject debugButton;
+    public InputField startScoreInputField;
+    public InputField timeoutInputField;
+
+    public GameObject utdsEntryPoint;
+
+    void OnDestroy()
+    {
+        if (SocialCore.isSupported)
+        {
+            SocialCore.onInitialized.RemoveListener(HandleInitialized);
+        }
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+        refreshDifficultyToggle();
+        refreshSoundToggle();
+
+        SingletonPersistent<AdsManager>.Instance.HideBannerAd();
+
+        if (!SingletonPersistent<AdsManager>.Instance.moreAppsAvailable)
+        {
+            MoreAppsButton.SetActive(false);
+        }
+
+        string VersionNumberString = Application.version;
+        VersionNumber.text = VersionNumberString;
+
+        if (SocialCore.isSupported)
+        {
+            SocialCore.onInitialized.AddListener(HandleInitialized);
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    public void RestoreButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_RESTORE);
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+    }
+
+    public void CloseSettings()
+    {
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_HOME);
+        GameManager.CurrentState = GameManager.GameState.Menu;
+        SceneManager.LoadScene("play");
+    }
+
+    private void hideSettingsScreen()
+    {
+        SettingsScreen.SetActive(false);
+    }
+
+    private void hideOtherScreens()
+    {
+        MoreGamesScreen.SetActive(false);
+        CreditsScreen.SetActive(false);
+        LegalScreen.SetActive(false);
+        DebugScreen.SetActive(false);
+
+    }
+
+    private void showSettingsScreen()
+    {
+        BackButton.SetActive(false);
+        SettingsScreen.SetActive(true);
+    }
+
+    public void BackButtonPressed()
+    {
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+
+        hideOtherScreens();
+        showSettingsScreen();
+
+    }
+
+    public void MoreGamesButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_MORE_GAMES);
+
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+
+        SingletonPersistent<AdsManager>.Instance.ShowMoreGames();
+    }
+
+    public void CreditsScreenButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_CREDITS);
+
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+
+        hideOtherScreens();
+        hideSettingsScreen();
+        BackButton.SetActive(true);
+
+        SceneManager.LoadScene("credits");
+    }
+
+    public void PrivacyButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_PRIVACY);
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        InAppBrowser.OpenURL(GlobalValue.privacyURL);
+    }
+
+    public void TOSButtonPressed()
+    {
+
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_TOS);
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        InAppBrowser.OpenURL(GlobalValue.tosURL);
+    }
+
+    public void DebugScreenButtonPressed()
+    {
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+
+        hideOtherScreens();
+        hideSettingsScreen();
+        BackButton.SetActive(true);
+
+        DebugScreen.SetActive(true);
+    }
+
+    public void OpenTwitterButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_TW);
+
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        Application.OpenURL("twitter:///user?screen_name=pelneza");
+
+    }
+
+    public void OpenFBButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_FB);
+
+        SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_click");
+        Application.OpenURL("fb://page/pelneza");
+
+    }
+
+    public void TutorialButtonPressed()
+    {
+        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_TUTORIAL);
+
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+
+        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, false);
+        ObscuredPrefs.Save();
+        SceneManager.LoadScene("tutorial");
+    }
+
+    public void ToggleDifficultyPressed()
+    {
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+
+        ObscuredPrefs.SetBool(GlobalValue.difficulty, !ObscuredPrefs.GetBool(GlobalValue.difficulty));
+
+        if (ObscuredPrefs.GetBool(GlobalValue.difficulty))
+        {
+            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_LEVEL_HARD);
+        }
+        else
+        {
+            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_LEVEL_EASY);
+        }
+
+        refreshDifficultyToggle();
+    }
+
+    public void SaveStartScore()
+    {
+        // Debug mode test field, reset scores after stats have been read
+        int newstartScore = int.Parse(startScoreInputField.text);
+        GlobalValue.continueScore = newstartScore;
+        SingletonPersistent<GameManager>.Instance.Restart();
+    }
+
+    public void SaveTimeout()
+    {
+
+        float newTimeOut = (float)decimal.Parse(timeoutInputField.text);
+        GlobalValue.timerBase = newTimeOut;
+    }
+
+    private void refreshDifficultyToggle()
+    {
+        if (ObscuredPrefs.GetBool(GlobalValue.difficulty))
+        {
+            difficultyImage.sprite = difficultyHardImage;
+        }
+        else
+        {
+            difficultyImage.sprite = difficultyEasyImage;
+        }
+    }
+
+    public void ToggleSound()
+    {
+        SingletonPersistent<SoundManager>.Instance.toggleSoundOnOff();
+        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        refreshSoundToggle();
+
+        if (GlobalValue.isMusic)
+        {
+            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_VOLUME_ON);
+        }
+        else
+        {
+            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_VOLUME_OFF);
+        }
+    }
+
+    private void refreshSoundToggle()
+    {
+        if (GlobalValue.isSound)
+        {
+            soundImg.sprite = soundOn;
+        }
+        else
+        {
+            soundImg.sprite = soundOff;
+        }
+    }
+
+    public void SupportButtonPressed()
+    {
+        string subject = "mailto:" + GlobalValue.mailTo + "?subject=" + GlobalValue.mailSubject + "&body=Add%20your%20support%20question%20here";
+        Application.OpenURL(subject);
+    }
+
+    void HandleInitialized(bool success)
+    {
+        Debug.Log("UTDS: SettingsScene: Unity Social Initialized, success: " + success);
+
+        if (!success)
+        {
+            utdsEntryPoint.SetActive(success);
+        }
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace UTNotifications
+{
+	public static class JSON
+	{
+		public static JSONNode Parse( string aJSON )
+		{
+			return JSONNode.Parse( aJSON );
+		}
+	}
+}
