@@ -1,0 +1,107 @@
+// Stand-in for UnityEngine.Component, Behaviour, MonoBehaviour and the coroutine yield types
+// (life cycle and coroutines are run by Engine).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        [NonSerialized] internal GameObject go;
+        [NonSerialized] internal bool awoken, live, started, pending;
+
+        internal override bool Alive => !destroyed && go is not null;
+
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+
+        public override string name
+        {
+            get => go?.name;
+            set => go.name = value;
+        }
+
+        public string tag
+        {
+            get => go.tag;
+            set => go.tag = value;
+        }
+
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public bool CompareTag(string tag) => go.CompareTag(tag);
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
+            go.SendMessage(methodName, value, options);
+
+        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
+    }
+
+    public class Behaviour : Component
+    {
+        bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get => m_Enabled;
+            set
+            {
+                if (m_Enabled != value)
+                {
+                    m_Enabled = value;
+                    Engine.Refresh(this);
+                }
+            }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                routine.done = true;
+            }
+        }
+
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour owner;
+        internal IEnumerator routine;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object wait;
+        internal int frame;
+        internal double due;
+        internal bool done;
+    }
+}

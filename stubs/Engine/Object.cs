@@ -1,0 +1,137 @@
+// Stand-in for UnityEngine.Object and GameObject: Unity's null rules, Instantiate/Destroy, finding objects,
+// components and SendMessage. The work is done by Engine (Engine.cs).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+
+    public class Object
+    {
+        static int lastId;
+        [NonSerialized] readonly int id = ++lastId;
+        [NonSerialized] string objectName = "";
+        [NonSerialized] internal bool destroyed;
+
+        public virtual string name
+        {
+            get => objectName;
+            set => objectName = value;
+        }
+
+        internal virtual bool Alive => !destroyed;
+
+        public int GetInstanceID() => id;
+        public override int GetHashCode() => id;
+        public override bool Equals(object other) => ReferenceEquals(this, other);
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+
+        static bool IsNull(Object o) => o is null || !o.Alive;
+        public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+
+        public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, false, default, default);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, false, default, default);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, true, position, rotation);
+
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject g = target as GameObject ?? (target as Component)?.gameObject;
+            if (g is not null)
+            {
+                g.transform.root.gameObject.keep = true;
+            }
+        }
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+
+        public static Object FindObjectOfType(Type type) =>
+            Engine.comps.FirstOrDefault(c => type.IsInstanceOfType(c) && c.Alive && c.gameObject.activeInHierarchy);
+    }
+
+    public sealed class GameObject : Object
+    {
+        [NonSerialized] internal readonly List<Component> comps = new List<Component>();
+        [NonSerialized] internal bool active = true, keep;
+
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            Type t = components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform);
+            Engine.objects.Add(this);
+            Engine.Attach(this, (Component)Activator.CreateInstance(t, true));
+            foreach (Type c in components.Where(c => c != t))
+            {
+                AddComponent(c);
+            }
+        }
+
+        public GameObject gameObject => this;
+        public Transform transform => (Transform)comps[0];
+        public bool activeSelf => active;
+        public bool activeInHierarchy => active && (transform.parentT is null || transform.parentT.gameObject.activeInHierarchy);
+
+        public void SetActive(bool value)
+        {
+            if (active == value)
+            {
+                return;
+            }
+            bool was = activeInHierarchy;
+            active = value;
+            if (was != activeInHierarchy)
+            {
+                Engine.RefreshTree(this);
+            }
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            Engine.Attach(this, c);
+            return c;
+        }
+
+        public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();
+        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
+        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+            Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
+
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
+            Engine.Send(this, methodName, value, options);
+
+        public void SendMessage(string methodName, SendMessageOptions options) => Engine.Send(this, methodName, null, options);
+
+        // A path ("A/B") matches the end of an object's path; a leading '/' means from the root.
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.activeInHierarchy &&
+            (Engine.PathOf(g) == name.TrimStart('/') || (!name.StartsWith("/") && Engine.PathOf(g).EndsWith("/" + name))));
+
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+    }
+}

@@ -1,0 +1,195 @@
+// Stand-in for Unity's 2D physics: Rigidbody2D, circle colliders, trigger and collision messages, bounces,
+// Physics2D.Raycast and LayerMask (no gravity; a collider's body is the Rigidbody2D on its own object).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity;
+        public float angularVelocity;
+        public float mass = 1f;
+        public bool isKinematic;
+        public float gravityScale = 1f;
+        [NonSerialized] internal Vector2 push;
+
+        // Force mode Force: the velocity change of one fixed step, applied at the next step.
+        public void AddForce(Vector2 force) => push += force / mass * Time.fixedDeltaTime;
+        public void AddRelativeForce(Vector2 force) => AddForce(transform.rotation * (Vector3)force);
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+        public Rigidbody2D attachedRigidbody => go?.GetComponent<Rigidbody2D>();
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+    }
+
+    public class Collider : Component
+    {
+    }
+
+    public class Collision2D
+    {
+        public GameObject gameObject { get; internal set; }
+        public Collider2D collider { get; internal set; }
+        public Rigidbody2D rigidbody { get; internal set; }
+        public Transform transform => gameObject.transform;
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Vector2 point { get; internal set; }
+        public float distance { get; internal set; }
+        public Transform transform => collider?.transform;
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider is not null;
+    }
+
+    public struct LayerMask
+    {
+        int mask;
+
+        public int value
+        {
+            get => mask;
+            set => mask = value;
+        }
+
+        public static implicit operator int(LayerMask m) => m.mask;
+        public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
+
+        public static int NameToLayer(string layerName) => layerName switch
+        {
+            "Default" => 0,
+            "TransparentFX" => 1,
+            "Ignore Raycast" => 2,
+            "Water" => 4,
+            "UI" => 5,
+            _ => -1
+        };
+    }
+
+    public static class Physics2D
+    {
+        internal static HashSet<(int, int)> touching = new HashSet<(int, int)>();
+
+        static bool Usable(Collider2D c) => c.Alive && c.enabled && c.go.activeInHierarchy;
+        static Vector2 Center(Collider2D c) => c.transform.TransformPoint(c.offset);
+
+        static float Radius(CircleCollider2D c)
+        {
+            Vector3 s = c.transform.lossyScale;
+            return c.radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
+        }
+
+        static bool Moves(Rigidbody2D b) => b is not null && !b.isKinematic;
+
+        internal static void Step()
+        {
+            float dt = Time.fixedDeltaTime;
+            foreach (Rigidbody2D b in Engine.comps.OfType<Rigidbody2D>().Where(b => Moves(b) && b.go.activeInHierarchy).ToArray())
+            {
+                b.velocity += b.push;
+                b.push = Vector2.zero;
+                Transform t = b.transform;
+                t.position += (Vector3)(b.velocity * dt);
+                if (b.angularVelocity != 0)
+                {
+                    t.rotation = Quaternion.Euler(0, 0, b.angularVelocity * dt) * t.rotation;
+                }
+            }
+            CircleCollider2D[] cols = Engine.comps.OfType<CircleCollider2D>().Where(Usable).ToArray();
+            Rigidbody2D[] bodies = cols.Select(c => c.attachedRigidbody).ToArray();
+            var now = new HashSet<(int, int)>();
+            for (int i = 0; i < cols.Length; i++)
+            {
+                for (int j = i + 1; j < cols.Length; j++)
+                {
+                    CircleCollider2D a = cols[i], b = cols[j];
+                    Rigidbody2D ra = bodies[i], rb = bodies[j];
+                    if ((ra is null && rb is null) || ReferenceEquals(a.go, b.go) || !Usable(a) || !Usable(b))
+                    {
+                        continue;
+                    }
+                    Vector2 d = Center(a) - Center(b);
+                    float dist = d.magnitude, gap = Radius(a) + Radius(b) - dist;
+                    if (gap <= 0)
+                    {
+                        continue;
+                    }
+                    var key = (a.GetInstanceID(), b.GetInstanceID());
+                    now.Add(key);
+                    if (touching.Contains(key))
+                    {
+                        continue;
+                    }
+                    if (a.isTrigger || b.isTrigger)
+                    {
+                        Engine.Send(a.go, "OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+                        Engine.Send(b.go, "OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+                        continue;
+                    }
+                    Vector2 n = dist > 1e-6f ? d / dist : Vector2.up;
+                    float share = Moves(ra) && Moves(rb) ? 0.5f : 1f;
+                    Bounce(ra, n, gap * share);
+                    Bounce(rb, -n, gap * share);
+                    Engine.Send(a.go, "OnCollisionEnter2D", new Collision2D { gameObject = b.go, collider = b, rigidbody = rb }, SendMessageOptions.DontRequireReceiver);
+                    Engine.Send(b.go, "OnCollisionEnter2D", new Collision2D { gameObject = a.go, collider = a, rigidbody = ra }, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            touching = now;
+        }
+
+        // Reflects the body's velocity off the contact normal n (pointing towards the body) and pushes it out.
+        static void Bounce(Rigidbody2D body, Vector2 n, float depth)
+        {
+            if (!Moves(body))
+            {
+                return;
+            }
+            float along = Vector2.Dot(body.velocity, n);
+            if (along < 0)
+            {
+                body.velocity -= 2 * along * n;
+            }
+            body.transform.position += (Vector3)(n * (depth + 0.001f));
+        }
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -5)
+        {
+            var hit = new RaycastHit2D();
+            if (direction.sqrMagnitude == 0)
+            {
+                return hit;
+            }
+            direction = direction.normalized;
+            foreach (CircleCollider2D c in Engine.comps.OfType<CircleCollider2D>().Where(Usable))
+            {
+                if ((layerMask & (1 << c.go.layer)) == 0)
+                {
+                    continue;
+                }
+                Vector2 m = origin - Center(c);
+                float r = Radius(c), b = Vector2.Dot(m, direction), cc = Vector2.Dot(m, m) - r * r, disc = b * b - cc;
+                if ((cc > 0 && b > 0) || disc < 0)
+                {
+                    continue;
+                }
+                float t = Math.Max(0f, -b - (float)Math.Sqrt(disc));
+                if (t <= distance && (!hit || t < hit.distance))
+                {
+                    hit = new RaycastHit2D { collider = c, point = origin + direction * t, distance = t };
+                }
+            }
+            return hit;
+        }
+    }
+}

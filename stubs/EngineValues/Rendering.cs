@@ -1,0 +1,41 @@
+// Stand-in for UnityEngine.Sprite, Renderer, SpriteRenderer and Animator (data only, nothing drawn or animated).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+
+    public class Animator : Behaviour
+    {
+        [System.NonSerialized]
+        private Dictionary<string, object> values;
+
+        private Dictionary<string, object> parameters => values ??= new Dictionary<string, object>();
+
+        public void SetTrigger(string name) => parameters[name] = true;
+        public void ResetTrigger(string name) => parameters[name] = false;
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+        }
+    }
+}
