@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 
 /// <summary>
@@ -30,8 +31,8 @@ public class LB_GameController : MonoBehaviour {
 		//grab the value from the score UI text
 		int ourScore = int.Parse(scoreUIText.text);
 		
-		//save the score in Player Pref
-		PlayerPrefs.SetInt(GlobalValue.finalScore, ourScore);
+		//save the score in the prefs, where the leaderboards scene reads it
+		ObscuredPrefs.SetInt(GlobalValue.finalScore, ourScore);
 		
 		//load the leaderboards scene
 		SceneManager.LoadScene("leaderboards");

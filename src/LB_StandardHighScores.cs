@@ -186,8 +186,8 @@ public class LB_StandardHighScores : MonoBehaviour {
 
 
         // NameSubmit writes 0 to finalScore, so reopening this scene after a submit, or coming
-        // straight from Init, shows the list without asking for a name again.
-        if (newHighScore && finalGameScore != 0 && !GlobalValue.isRestart && GameManager.LastGameState != GameManager.GameState.Init)
+        // straight from the launch, shows the list without asking for a name again.
+        if (newHighScore && finalGameScore != 0 && !GlobalValue.isRestart && GameManager.LastGameState != GameManager.GameState.Launching)
         {
 			SingletonPersistent<SoundManager>.Instance.PlaySfx ("VO_new high score");
 
@@ -361,6 +361,7 @@ public class LB_StandardHighScores : MonoBehaviour {
 
        // Submitted before UpdateUIText so the new entry shows in the refreshed list.
        _scoreManager.SubmitLocalScore ( playerName , (int)finalGameScore );
+       ScoreManager.LastHighScoreName = playerName;
 
 		if (playerName.Length > 0) {
 

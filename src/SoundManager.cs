@@ -114,7 +114,7 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 
 	IEnumerator queueMenuMusicReplay() {
 		yield return new WaitForSeconds (menuMusics [menuMusicPlayingIndex].length);
-		if (GameManager.CurrentState == GameManager.GameState.MainMenu) {
+		if (GameManager.CurrentState == GameManager.GameState.Menu) {
 			menuMusicPlayingIndex++;
 			if (menuMusicPlayingIndex >= menuMusics.Length) {
 				menuMusicPlayingIndex = 0;
@@ -168,7 +168,7 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 	}
 		
 	private void checkAmbientInterval() {
-		if (GameManager.CurrentState == GameManager.GameState.MainMenu) {
+		if (GameManager.CurrentState == GameManager.GameState.Menu) {
 			ambientAccumulator += Time.deltaTime;
 			if (ambientAccumulator > ambientInterval) {
 				playRandomAmbient ();
