@@ -110,7 +110,7 @@ public class MenuManager : MonoBehaviour
 {
         // UTDS quickplay playback check - start replay when the player launches
         if(GameManager.CurrentState == GameManager.GameState.Playing){
-			if (replayDataAvailable && !replayPlaying) {
+			if (replayDataAvailable && !replayPlaying && Input.anyKeyDown) {
                 playerLaunched ();
 			}
 			scoreText.text = ScoreManager.Instance.getScoreInTMSprite (GameManager.Score);

@@ -23,6 +23,7 @@ public class UnitySocialIntegrationController : MonoBehaviour
             SocialCore.onGameShouldPause.AddListener(HandleGameShouldPause);
             SocialCore.onGameShouldResume.AddListener(HandleGameShouldResume);
             Challenges.onChallengeStarted.AddListener(HandleChallengeStarted);
+            Challenges.onChallengeEnded.AddListener(HandleChallengeEnded);
 
             Identity.defaultProvider.GetOrRefreshCredentialAsync(HandleIdentityUpdated);
 		}
