@@ -110,6 +110,7 @@ public class Player : MonoBehaviour
             if (hangTimeAccumulator > hangTimeDuration)
             {
                 DeathComesForUsAll();
+                isFlying = false;
 
                 FindObjectOfType<CameraFollow>().isLimited = false;
             }

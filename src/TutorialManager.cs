@@ -17,8 +17,8 @@ public class TutorialManager : MonoBehaviour
 
     void Update()
     {
-        // Player ignores taps outside Playing; while it is disabled (a tutorial death) taps wait
-        if (Input.anyKeyDown && player.enabled && GameManager.CurrentState == GameManager.GameState.Tutorial)
+        // Player ignores taps outside Playing; taps wait while it is disabled (a tutorial death) or still moving
+        if (Input.anyKeyDown && player.enabled && player.GetComponent<Rigidbody2D>().velocity == Vector2.zero && GameManager.CurrentState == GameManager.GameState.Tutorial)
         {
             player.keyDownFromTutorial();
         }
