@@ -62,9 +62,14 @@ namespace Host
             line = (line ?? "").Trim();
             try
             {
+                int loads = Engine.ScenesLoaded;
                 if (Run(line))
                 {
                     Engine.Frame();
+                }
+                if (Engine.ScenesLoaded != loads)
+                {
+                    Engine.Frame(); // the new scene's Start runs before the next input, as in the engine
                 }
             }
             catch (Exception e)

@@ -328,7 +328,7 @@ namespace Host
 
         // ---- small helpers ----
 
-        static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f, string tag = null)
+        internal static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f, string tag = null)
         {
             GameObject go = new GameObject(name);
             if (tag != null)
@@ -344,7 +344,7 @@ namespace Host
         }
 
         // an inactive holder: templates inside it are live only as clones
-        static GameObject Prefabs(GameObject parent)
+        internal static GameObject Prefabs(GameObject parent)
         {
             GameObject holder = Obj("Prefabs", parent);
             holder.SetActive(false);
@@ -370,7 +370,7 @@ namespace Host
             go.AddComponent<Rigidbody2D>().isKinematic = kinematic;
         }
 
-        static GameObject Button(GameObject parent, string name, UnityAction onClick)
+        internal static GameObject Button(GameObject parent, string name, UnityAction onClick)
         {
             GameObject go = Obj(name, parent);
             go.AddComponent<Button>().onClick.AddListener(onClick);
@@ -384,7 +384,7 @@ namespace Host
             return tab;
         }
 
-        static Text Label(GameObject parent, string name)
+        internal static Text Label(GameObject parent, string name)
         {
             return Obj(name, parent).AddComponent<Text>();
         }

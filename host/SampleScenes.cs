@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnitySocial;
+using static Host.GameScenes;
 
 namespace Host
 {
@@ -21,36 +22,6 @@ namespace Host
             Engine.RegisterScene("InAppBrowser", InAppBrowserSample);
             Engine.RegisterScene("LB_Menu", LbMenu);
             Engine.RegisterScene("Game", LbGame);
-        }
-
-        // Obj, Label, Button and Prefabs as in GameScenes (private there), so they can be shared.
-        static GameObject Obj(string name, GameObject parent = null)
-        {
-            GameObject go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent.transform);
-            }
-            return go;
-        }
-
-        static Text Label(GameObject parent, string name)
-        {
-            return Obj(name, parent).AddComponent<Text>();
-        }
-
-        static GameObject Button(GameObject parent, string name, UnityAction onClick)
-        {
-            GameObject go = Obj(name, parent);
-            go.AddComponent<Button>().onClick.AddListener(onClick);
-            return go;
-        }
-
-        static GameObject Prefabs(GameObject parent)
-        {
-            GameObject holder = Obj("Prefabs", parent);
-            holder.SetActive(false);
-            return holder;
         }
 
         static Text Caption(GameObject parent, string name, string text)

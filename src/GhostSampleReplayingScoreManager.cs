@@ -30,6 +30,6 @@ public class GhostSampleReplayingScoreManager : MonoBehaviour
 
     private void OnScoreEvent(EventEntry e)
     {
-        score += (int)e.valueDouble;
+        score += e.valueInt;
     }
 }

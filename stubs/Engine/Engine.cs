@@ -34,6 +34,7 @@ namespace UnityEngine
         public static List<string> Transcript { get; } = new List<string>();
         public static event Action WorldReset;
         public static bool QuitRequested { get; internal set; }
+        public static int ScenesLoaded { get; private set; }
         public static IEnumerable<GameObject> AllGameObjects => objects.ToArray();
 
         public static void Print(string line)
@@ -177,6 +178,7 @@ namespace UnityEngine
                     DestroyNow(g);
                 }
                 sceneName = scene;
+                ScenesLoaded++;
                 Build(scenes[scene]);
             }
         }
@@ -672,7 +674,7 @@ namespace UnityEngine
                             case Text t: parts.Add((0, Quote(t.text))); break;
                             case TMPro.TextMeshProUGUI t: parts.Add((0, Quote(t.text))); break;
                             case InputField f: parts.Add((0, Quote(f.text))); break;
-                            case Image i: parts.Add((1, "sprite=" + (i.sprite ? i.sprite.name : "none"))); break;
+                            case Image i: parts.Add((1, "sprite=" + (i.sprite ? i.sprite.name : "none") + (i.color == Color.white ? "" : " color=" + i.color))); break;
                             case SpriteRenderer s: parts.Add((1, "sprite=" + (s.sprite ? s.sprite.name : "none"))); break;
                             case Button _: parts.Add((2, "[button]")); break;
                         }
