@@ -10,19 +10,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static int GetInt(string key, int defaultValue = 0) => PlayerPrefs.GetInt(key, defaultValue);
         public static void SetInt(string key, int value) => PlayerPrefs.SetInt(key, value);
 
-        public static long GetLong(string key, long defaultValue = 0)
-        {
-            return long.TryParse(PlayerPrefs.GetString(key, ""), NumberStyles.Integer, CultureInfo.InvariantCulture, out long value) ? value : defaultValue;
-        }
-
         public static void SetLong(string key, long value) => PlayerPrefs.SetString(key, value.ToString(CultureInfo.InvariantCulture));
         public static bool GetBool(string key, bool defaultValue = false) => PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
         public static void SetBool(string key, bool value) => PlayerPrefs.SetInt(key, value ? 1 : 0);
         public static string GetString(string key, string defaultValue = "") => PlayerPrefs.GetString(key, defaultValue);
         public static void SetString(string key, string value) => PlayerPrefs.SetString(key, value);
-        public static float GetFloat(string key, float defaultValue = 0f) => PlayerPrefs.GetFloat(key, defaultValue);
         public static bool HasKey(string key) => PlayerPrefs.HasKey(key);
-        public static void DeleteKey(string key) => PlayerPrefs.DeleteKey(key);
         public static void Save() => PlayerPrefs.Save();
     }
 

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float time => (float)Engine.now;
         public static float deltaTime { get; internal set; } = Engine.FrameTime;
         public static float fixedDeltaTime => 0.02f;
-        public static float fixedTime => (float)Engine.fixedNow;
         public static int frameCount { get; internal set; }
     }
 
@@ -34,7 +33,6 @@ namespace UnityEngine
 
         public static bool anyKeyDown => tap || back;
         public static bool GetKeyDown(KeyCode key) => key == KeyCode.Escape ? back : key == KeyCode.Mouse0 && tap;
-        public static bool GetMouseButtonDown(int button) => button == 0 && tap;
     }
 
     public static class Random
@@ -42,7 +40,6 @@ namespace UnityEngine
         static System.Random random = new System.Random(1);
 
         public static void InitState(int seed) => random = new System.Random(seed);
-        public static float value => (float)random.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
@@ -152,20 +149,15 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => Data[key] = value;
-        public static void SetFloat(string key, float value) => Data[key] = value;
         public static void SetString(string key, string value) => Data[key] = value ?? "";
         public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) => Data.Remove(key);
-        public static void DeleteAll() => Data.Clear();
     }
 
     public static class Resources
     {
         public static Object[] LoadAll(string path) => Engine.resources.TryGetValue(path, out List<Object> list) ? list.ToArray() : new Object[0];
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path).OfType<T>().ToArray();
     }
 
     // Orthographic camera with the screen's aspect (1080 x 1920).
@@ -183,13 +175,6 @@ namespace UnityEngine
             float h = 2 * orthographicSize;
             return transform.position + transform.right * ((p.x - 0.5f) * h * Aspect) + transform.up * ((p.y - 0.5f) * h) + transform.forward * p.z;
         }
-
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            float h = 2 * orthographicSize;
-            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            return new Vector3(l.x / (h * Aspect) + 0.5f, l.y / h + 0.5f, l.z);
-        }
     }
 
     public class ParticleSystem : Component
@@ -203,6 +188,5 @@ namespace UnityEngine
         public bool isStopped => state == State.Stopped;
         public void Play() => state = State.Playing;
         public void Stop() => state = State.Stopped;
-        public void Pause() => state = State.Paused;
     }
 }

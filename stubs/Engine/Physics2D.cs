@@ -12,7 +12,6 @@ namespace UnityEngine
         public float angularVelocity;
         public float mass = 1f;
         public bool isKinematic;
-        public float gravityScale = 1f;
         [NonSerialized] internal Vector2 push;
 
         // Force mode Force: the velocity change of one fixed step, applied at the next step.
@@ -49,7 +48,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider?.transform;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider is not null;
     }
 
@@ -63,7 +61,6 @@ namespace UnityEngine
             set => mask = value;
         }
 
-        public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
 
         public static int NameToLayer(string layerName) => layerName switch

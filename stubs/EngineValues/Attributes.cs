@@ -19,10 +19,6 @@ namespace UnityEngine
 
     public class SpaceAttribute : Attribute
     {
-        public SpaceAttribute()
-        {
-        }
-
         public SpaceAttribute(float height)
         {
         }

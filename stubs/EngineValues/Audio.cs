@@ -20,7 +20,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public float pitch = 1f;
 
         private bool playing;
         private float startTime;
@@ -42,23 +41,6 @@ namespace UnityEngine
             }
         }
 
-        public float time
-        {
-            get
-            {
-                if (!playing || clip == null || clip.length <= 0f)
-                {
-                    return 0f;
-                }
-                float t = (paused ? pausedAt : Time.time) - startTime;
-                return loop ? t % clip.length : Mathf.Min(t, clip.length);
-            }
-            set
-            {
-                startTime = (paused ? pausedAt : Time.time) - value;
-            }
-        }
-
         public void Play()
         {
             UnPause();
@@ -68,11 +50,6 @@ namespace UnityEngine
             {
                 Engine.Print("[audio] " + clip.name);
             }
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -7,7 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -25,8 +24,6 @@ namespace UnityEngine.Events
         protected void RemoveCall(Delegate call) => calls.RemoveAll(c => c.Equals(call));
 
         protected Delegate[] Calls() => calls.ToArray();
-
-        public void RemoveAllListeners() => calls.Clear();
     }
 
     [Serializable]
@@ -63,7 +60,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {

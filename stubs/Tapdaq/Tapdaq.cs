@@ -11,7 +11,6 @@ namespace Tapdaq
     {
         public string adType;
         public string tag;
-        public string message;
 
         public TDAdEvent(string adType, string tag)
         {
