@@ -251,7 +251,7 @@ namespace UnityEngine
             }
             if (!on)
             {
-                StopCoroutines(c, null);
+                StopCoroutines(c);
             }
         }
 
@@ -367,11 +367,11 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(Component owner, IEnumerator routine)
+        internal static void StopCoroutines(Component owner)
         {
             foreach (Coroutine co in routines)
             {
-                if (ReferenceEquals(co.owner, owner) && (routine == null || co.routine == routine))
+                if (ReferenceEquals(co.owner, owner))
                 {
                     co.done = true;
                 }
@@ -489,7 +489,7 @@ namespace UnityEngine
             }
             foreach (Component c in list)
             {
-                StopCoroutines(c, null);
+                StopCoroutines(c);
                 if (c.awoken)
                 {
                     Call(c, "OnDestroy");
