@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnitySocial;
 
 namespace Host
 {
@@ -114,6 +115,17 @@ namespace Host
                     return false;
                 case "click":
                     return Click(arg);
+                case "social":
+                    if (arg != "open" && arg != "close")
+                    {
+                        return Fail("usage: social open|close");
+                    }
+                    (arg == "open" ? SocialCore.onGameShouldPause : SocialCore.onGameShouldResume).Invoke();
+                    return true;
+                case "reward":
+                    SocialCore.onRewardClaimed.Invoke((arg ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => (object)(p.Length > 1 ? p[1] : "")));
+                    return true;
             }
             int dot = command.IndexOf('.');
             if (dot > 0)
