@@ -2,7 +2,6 @@
 // (life cycle and coroutines are run by Engine).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -24,10 +23,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => go.GetComponent<T>();
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            go.SendMessage(methodName, value, options);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.Send(go, methodName, value);
 
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => Engine.Send(go, methodName, null);
     }
 
     public class Behaviour : Component
@@ -78,7 +76,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int frame;
         internal double due;

@@ -19,12 +19,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        Mouse0 = 323
+        Escape = 27
     }
 
     public static class Input
@@ -32,7 +27,7 @@ namespace UnityEngine
         internal static bool tap, back;
 
         public static bool anyKeyDown => tap || back;
-        public static bool GetKeyDown(KeyCode key) => key == KeyCode.Escape ? back : key == KeyCode.Mouse0 && tap;
+        public static bool GetKeyDown(KeyCode key) => key == KeyCode.Escape && back;
     }
 
     public static class Random

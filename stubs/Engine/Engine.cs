@@ -18,11 +18,11 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> comps = new List<Component>();
         internal static readonly Dictionary<string, List<Object>> resources = new Dictionary<string, List<Object>>();
-        internal static double now, fixedNow;
+        internal static double now;
         internal static string sceneName = "";
         static readonly List<Coroutine> routines = new List<Coroutine>();
         static readonly List<Component> pending = new List<Component>();
-        static readonly List<(Object obj, double due)> doomed = new List<(Object, double)>();
+        static readonly List<Object> doomed = new List<Object>();
         static readonly List<Action> later = new List<Action>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
@@ -57,7 +57,7 @@ namespace UnityEngine
             sceneToLoad = null;
             sceneName = "";
             depth = fixedSteps = Time.frameCount = 0;
-            now = fixedNow = 0;
+            now = 0;
             Time.deltaTime = FrameTime;
             nextTap = nextBack = Input.tap = Input.back = QuitRequested = false;
             Physics2D.touching.Clear();
@@ -138,7 +138,7 @@ namespace UnityEngine
             now = Time.frameCount / 60.0;
             while ((fixedSteps + 1) * 0.02 <= now + Eps)
             {
-                fixedNow = ++fixedSteps * 0.02;
+                ++fixedSteps;
                 Time.deltaTime = 0.02f;
                 StartPending();
                 ForEach("FixedUpdate");
@@ -161,13 +161,13 @@ namespace UnityEngine
         {
             for (int round = 0; round < 10; round++)
             {
-                var due = doomed.Where(d => d.due <= now + Eps).ToList();
+                var due = doomed.ToList();
                 if (due.Count == 0)
                 {
                     break;
                 }
-                doomed.RemoveAll(d => d.due <= now + Eps);
-                due.ForEach(d => DestroyNow(d.obj));
+                doomed.Clear();
+                due.ForEach(DestroyNow);
             }
             if (sceneToLoad != null)
             {
@@ -327,23 +327,17 @@ namespace UnityEngine
             Console.Error.WriteLine(e);
         }
 
-        internal static void Send(GameObject g, string name, object arg, SendMessageOptions options)
+        internal static void Send(GameObject g, string name, object arg)
         {
-            bool found = false;
             if (g.activeInHierarchy)
             {
                 foreach (Component c in g.comps.ToArray())
                 {
                     if (Method(c.GetType(), name, arg != null) != null)
                     {
-                        found = true;
                         Call(c, name, arg, arg != null);
                     }
                 }
-            }
-            if (!found && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + name + " has no receiver!");
             }
         }
 
@@ -361,7 +355,6 @@ namespace UnityEngine
                 return null;
             }
             var co = new Coroutine { owner = owner, routine = routine };
-            co.stack.Push(routine);
             routines.Add(co);
             Step(co);
             return co;
@@ -380,40 +373,28 @@ namespace UnityEngine
 
         static void Step(Coroutine co)
         {
-            while (!co.done)
+            bool more;
+            try
             {
-                IEnumerator top = co.stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    LogException(e);
-                    co.done = true;
-                    return;
-                }
-                if (co.done)
-                {
-                    return;
-                }
-                if (!more)
-                {
-                    co.stack.Pop();
-                    co.done = co.stack.Count == 0;
-                    continue;
-                }
-                if (top.Current is IEnumerator nested)
-                {
-                    co.stack.Push(nested);
-                    continue;
-                }
-                co.wait = top.Current;
-                co.frame = Time.frameCount;
-                co.due = now + (co.wait is WaitForSeconds w ? w.seconds : 0);
+                more = co.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                LogException(e);
+                co.done = true;
                 return;
             }
+            if (!more)
+            {
+                co.done = true;
+            }
+            if (co.done)
+            {
+                return;
+            }
+            co.wait = co.routine.Current;
+            co.frame = Time.frameCount;
+            co.due = now + (co.wait is WaitForSeconds w ? w.seconds : 0);
         }
 
         static void Resume(bool fixedStep)
@@ -428,12 +409,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                bool ready = co.wait switch
-                {
-                    WaitForFixedUpdate _ => fixedStep,
-                    Coroutine other => !fixedStep && other.done,
-                    _ => !fixedStep && Time.frameCount > co.frame && now + Eps >= co.due
-                };
+                bool ready = co.wait is WaitForFixedUpdate ? fixedStep : !fixedStep && Time.frameCount > co.frame && now + Eps >= co.due;
                 if (ready)
                 {
                     Step(co);
@@ -444,11 +420,11 @@ namespace UnityEngine
 
         // ---- Destroy ----
 
-        internal static void DestroyLater(Object obj, float t)
+        internal static void DestroyLater(Object obj)
         {
             if (obj is not null)
             {
-                doomed.Add((obj, now + t));
+                doomed.Add(obj);
             }
         }
 
@@ -545,7 +521,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<Component> sources)
         {
-            var g = new GameObject(src.name, src.transform.GetType()) { tag = src.tag, layer = src.layer, active = src.active };
+            var g = new GameObject(src.name, src.transform.GetType()) { tag = src.tag, active = src.active };
             Transform st = src.transform, t = g.transform;
             map[src] = g;
             map[st] = t;
@@ -594,7 +570,7 @@ namespace UnityEngine
             }
         }
 
-        // Objects in the cloned tree are remapped; arrays, lists and dictionaries are new; other class values of
+        // Objects in the cloned tree are remapped; lists are new; other class values of
         // engine stand-in types (UnityEvents) are copied one level deep, those of game types are shared.
         static object Copy(object v, Dictionary<Object, Object> map, bool deep)
         {
@@ -606,20 +582,6 @@ namespace UnityEngine
                     return v;
                 case Object o:
                     return map.TryGetValue(o, out Object r) ? r : o;
-                case Array a when a.Rank == 1:
-                    var na = (Array)a.Clone();
-                    for (int i = 0; i < na.Length; i++)
-                    {
-                        na.SetValue(Copy(a.GetValue(i), map, false), i);
-                    }
-                    return na;
-                case IDictionary d:
-                    var nd = (IDictionary)Activator.CreateInstance(v.GetType());
-                    foreach (DictionaryEntry e in d)
-                    {
-                        nd[e.Key] = e.Value;
-                    }
-                    return nd;
                 case IList l when v.GetType().IsGenericType:
                     var nl = (IList)Activator.CreateInstance(v.GetType());
                     foreach (object e in l)

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 
@@ -40,8 +39,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, true, position, rotation);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
+        public static void Destroy(Object obj) => Engine.DestroyLater(obj);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
@@ -65,7 +63,6 @@ namespace UnityEngine
         [NonSerialized] internal bool active = true, keep;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject() : this("New Game Object")
         {
@@ -118,10 +115,7 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => this.tag == tag;
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            Engine.Send(this, methodName, value, options);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => Engine.Send(this, methodName, null, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => Engine.Send(this, methodName, null);
 
         // A path ("A/B") matches the end of an object's path; a leading '/' means from the root.
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.activeInHierarchy &&

@@ -1,5 +1,5 @@
-// Stand-in for Unity's 2D physics: Rigidbody2D, circle colliders, trigger and collision messages, bounces,
-// Physics2D.Raycast and LayerMask (no gravity; a collider's body is the Rigidbody2D on its own object).
+// Stand-in for Unity's 2D physics: Rigidbody2D, circle colliders, trigger and collision messages and bounces
+// (no gravity; a collider's body is the Rigidbody2D on its own object).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,19 +10,17 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float angularVelocity;
-        public float mass = 1f;
         public bool isKinematic;
         [NonSerialized] internal Vector2 push;
 
         // Force mode Force: the velocity change of one fixed step, applied at the next step.
-        public void AddForce(Vector2 force) => push += force / mass * Time.fixedDeltaTime;
+        public void AddForce(Vector2 force) => push += force * Time.fixedDeltaTime;
         public void AddRelativeForce(Vector2 force) => AddForce(transform.rotation * (Vector3)force);
     }
 
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         public Rigidbody2D attachedRigidbody => go?.GetComponent<Rigidbody2D>();
     }
 
@@ -38,40 +36,23 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject { get; internal set; }
-        public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody { get; internal set; }
         public Transform transform => gameObject.transform;
     }
 
+    // Bare: RaycastHit2D, LayerMask and Physics2D.Raycast serve only Player.checkForSpinOut, which nothing
+    // calls; they hold the members the compiler needs and cast no rays.
     public struct RaycastHit2D
     {
-        public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider is not null;
+        public static implicit operator bool(RaycastHit2D hit) => false;
     }
 
     public struct LayerMask
     {
-        int mask;
+        public int value;
 
-        public int value
-        {
-            get => mask;
-            set => mask = value;
-        }
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 
-        public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
-
-        public static int NameToLayer(string layerName) => layerName switch
-        {
-            "Default" => 0,
-            "TransparentFX" => 1,
-            "Ignore Raycast" => 2,
-            "Water" => 4,
-            "UI" => 5,
-            _ => -1
-        };
+        public static int NameToLayer(string layerName) => -1;
     }
 
     public static class Physics2D
@@ -79,7 +60,7 @@ namespace UnityEngine
         internal static HashSet<(int, int)> touching = new HashSet<(int, int)>();
 
         static bool Usable(Collider2D c) => c.Alive && c.enabled && c.go.activeInHierarchy;
-        static Vector2 Center(Collider2D c) => c.transform.TransformPoint(c.offset);
+        static Vector2 Center(Collider2D c) => c.transform.position;
 
         static float Radius(CircleCollider2D c)
         {
@@ -96,12 +77,7 @@ namespace UnityEngine
             {
                 b.velocity += b.push;
                 b.push = Vector2.zero;
-                Transform t = b.transform;
-                t.position += (Vector3)(b.velocity * dt);
-                if (b.angularVelocity != 0)
-                {
-                    t.rotation = Quaternion.Euler(0, 0, b.angularVelocity * dt) * t.rotation;
-                }
+                b.transform.position += (Vector3)(b.velocity * dt);
             }
             CircleCollider2D[] cols = Engine.comps.OfType<CircleCollider2D>().Where(Usable).ToArray();
             Rigidbody2D[] bodies = cols.Select(c => c.attachedRigidbody).ToArray();
@@ -130,16 +106,16 @@ namespace UnityEngine
                     }
                     if (a.isTrigger || b.isTrigger)
                     {
-                        Engine.Send(a.go, "OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
-                        Engine.Send(b.go, "OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+                        Engine.Send(a.go, "OnTriggerEnter2D", b);
+                        Engine.Send(b.go, "OnTriggerEnter2D", a);
                         continue;
                     }
                     Vector2 n = dist > 1e-6f ? d / dist : Vector2.up;
                     float share = Moves(ra) && Moves(rb) ? 0.5f : 1f;
                     Bounce(ra, n, gap * share);
                     Bounce(rb, -n, gap * share);
-                    Engine.Send(a.go, "OnCollisionEnter2D", new Collision2D { gameObject = b.go, collider = b, rigidbody = rb }, SendMessageOptions.DontRequireReceiver);
-                    Engine.Send(b.go, "OnCollisionEnter2D", new Collision2D { gameObject = a.go, collider = a, rigidbody = ra }, SendMessageOptions.DontRequireReceiver);
+                    Engine.Send(a.go, "OnCollisionEnter2D", new Collision2D { gameObject = b.go });
+                    Engine.Send(b.go, "OnCollisionEnter2D", new Collision2D { gameObject = a.go });
                 }
             }
             touching = now;
@@ -160,33 +136,6 @@ namespace UnityEngine
             body.transform.position += (Vector3)(n * (depth + 0.001f));
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -5)
-        {
-            var hit = new RaycastHit2D();
-            if (direction.sqrMagnitude == 0)
-            {
-                return hit;
-            }
-            direction = direction.normalized;
-            foreach (CircleCollider2D c in Engine.comps.OfType<CircleCollider2D>().Where(Usable))
-            {
-                if ((layerMask & (1 << c.go.layer)) == 0)
-                {
-                    continue;
-                }
-                Vector2 m = origin - Center(c);
-                float r = Radius(c), b = Vector2.Dot(m, direction), cc = Vector2.Dot(m, m) - r * r, disc = b * b - cc;
-                if ((cc > 0 && b > 0) || disc < 0)
-                {
-                    continue;
-                }
-                float t = Math.Max(0f, -b - (float)Math.Sqrt(disc));
-                if (t <= distance && (!hit || t < hit.distance))
-                {
-                    hit = new RaycastHit2D { collider = c, point = origin + direction * t, distance = t };
-                }
-            }
-            return hit;
-        }
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => new RaycastHit2D();
     }
 }

@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine.Transform and RectTransform: a real parent/child hierarchy with local and world
 // position, rotation and scale.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentT;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -16,15 +15,10 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => parentT;
-            set => SetParent(value);
-        }
+        public Transform parent => parentT;
 
         public Transform root => parentT is null ? this : parentT.root;
         public int childCount => children.Count;
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 position
         {

@@ -4,14 +4,13 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int samples;
-        public int channels;
         public int frequency;
 
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 

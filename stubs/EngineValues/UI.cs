@@ -25,8 +25,6 @@ namespace UnityEngine.UI
         private string m_Text = "";
         public int characterLimit;
 
-        public bool isFocused { get; private set; }
-
         public string text
         {
             get => m_Text;
@@ -41,7 +39,9 @@ namespace UnityEngine.UI
         {
         }
 
-        public void ActivateInputField() => isFocused = true;
+        public void ActivateInputField()
+        {
+        }
     }
 
     public class Button : MonoBehaviour

@@ -4,9 +4,9 @@ using UnityEngine;
 
 public enum IOSDialogResult { RATED, REMIND, DECLINED, YES, NO }
 
-public enum GK_TimeSpan { TODAY, WEEK, ALL_TIME }
+public enum GK_TimeSpan { ALL_TIME }
 
-public enum GK_CollectionType { GLOBAL, FRIENDS }
+public enum GK_CollectionType { FRIENDS }
 
 public class GK_Score
 {

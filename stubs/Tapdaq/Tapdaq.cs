@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Tapdaq
 {
-    public enum TDBannerPosition { TOP, BOTTOM }
+    public enum TDBannerPosition { TOP }
 
     public class TDAdEvent
     {
