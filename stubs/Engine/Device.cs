@@ -27,7 +27,7 @@ namespace UnityEngine
         internal static bool tap, back;
 
         public static bool anyKeyDown => tap || back;
-        public static bool GetKeyDown(KeyCode key) => key == KeyCode.Escape && back;
+        public static bool GetKeyDown(KeyCode key) => back;
     }
 
     public static class Random
@@ -174,14 +174,12 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        enum State { Stopped, Playing, Paused }
+        bool playing;
 
-        State state;
-
-        public bool isPlaying => state == State.Playing;
-        public bool isPaused => state == State.Paused;
-        public bool isStopped => state == State.Stopped;
-        public void Play() => state = State.Playing;
-        public void Stop() => state = State.Stopped;
+        public bool isPlaying => playing;
+        public bool isPaused => false;
+        public bool isStopped => !playing;
+        public void Play() => playing = true;
+        public void Stop() => playing = false;
     }
 }

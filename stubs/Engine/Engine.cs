@@ -32,7 +32,6 @@ namespace UnityEngine
         static bool nextTap, nextBack;
 
         public static List<string> Transcript { get; } = new List<string>();
-        public static event Action WorldReset;
         public static bool QuitRequested { get; internal set; }
         public static int ScenesLoaded { get; private set; }
         public static IEnumerable<GameObject> AllGameObjects => objects.ToArray();
@@ -64,7 +63,8 @@ namespace UnityEngine
             Random.InitState(seed);
             Transcript.Clear();
             PlayerPrefs.Reset(restart);
-            WorldReset?.Invoke();
+            Tapdaq.AdManager.Reset();
+            UnitySocial.Service.Reset();
         }
 
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
@@ -139,7 +139,7 @@ namespace UnityEngine
             while ((fixedSteps + 1) * 0.02 <= now + Eps)
             {
                 ++fixedSteps;
-                Time.deltaTime = 0.02f;
+                Time.deltaTime = Time.fixedDeltaTime;
                 StartPending();
                 ForEach("FixedUpdate");
                 Physics2D.Step();
@@ -159,16 +159,9 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
-            for (int round = 0; round < 10; round++)
-            {
-                var due = doomed.ToList();
-                if (due.Count == 0)
-                {
-                    break;
-                }
-                doomed.Clear();
-                due.ForEach(DestroyNow);
-            }
+            var due = doomed.ToList();
+            doomed.Clear();
+            due.ForEach(DestroyNow);
             if (sceneToLoad != null)
             {
                 string scene = sceneToLoad;
@@ -270,13 +263,10 @@ namespace UnityEngine
         {
             foreach (Component c in comps.ToArray())
             {
-                if (c is MonoBehaviour mb && c.live && !c.started && c.Alive)
+                if (c is MonoBehaviour && c.live && !c.started && c.Alive)
                 {
                     c.started = true;
-                    if (Call(c, "Start") is IEnumerator e)
-                    {
-                        mb.StartCoroutine(e);
-                    }
+                    Call(c, "Start");
                 }
             }
         }
@@ -301,8 +291,7 @@ namespace UnityEngine
             }
             for (Type t = type; m == null && typeof(MonoBehaviour).IsAssignableFrom(t) && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                MethodInfo[] found = t.GetMethods(Members).Where(x => x.Name == name && x.GetParameters().Length <= 1).ToArray();
-                m = found.FirstOrDefault(x => x.GetParameters().Length == (hasArg ? 1 : 0)) ?? found.FirstOrDefault();
+                m = t.GetMethods(Members).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == (hasArg ? 1 : 0));
             }
             return methods[(type, name, hasArg)] = m;
         }
@@ -312,7 +301,7 @@ namespace UnityEngine
             MethodInfo m = Method(c.GetType(), name, hasArg);
             try
             {
-                return m?.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
+                return m?.Invoke(c, hasArg ? new[] { arg } : null);
             }
             catch (TargetInvocationException e)
             {
@@ -333,10 +322,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g.comps.ToArray())
                 {
-                    if (Method(c.GetType(), name, arg != null) != null)
-                    {
-                        Call(c, name, arg, arg != null);
-                    }
+                    Call(c, name, arg, arg != null);
                 }
             }
         }
@@ -401,10 +387,6 @@ namespace UnityEngine
         {
             foreach (Coroutine co in routines.ToArray())
             {
-                if (!co.done && !co.owner.Alive)
-                {
-                    co.done = true;
-                }
                 if (co.done)
                 {
                     continue;
@@ -442,17 +424,10 @@ namespace UnityEngine
                 g.transform.parentT?.children.Remove(g.transform);
                 objects.RemoveAll(x => x.destroyed);
             }
-            else if (obj is Component c)
+            else if (obj is Component c && c is not Transform)
             {
-                if (c is not Transform && c.Alive)
-                {
-                    Finish(new List<Component> { c });
-                    c.go.comps.Remove(c);
-                }
-            }
-            else
-            {
-                obj.destroyed = true;
+                Finish(new List<Component> { c });
+                c.go.comps.Remove(c);
             }
         }
 
@@ -477,11 +452,10 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static T Clone<T>(T original, Transform parent, bool place, Vector3 position, Quaternion rotation) where T : Object
+        internal static T Clone<T>(T original, Transform parent, Vector3 position, Quaternion rotation) where T : Object
         {
-            Object o = original;
-            GameObject src = o as GameObject ?? (o as Component)?.gameObject;
-            if (!o || src is null)
+            GameObject src = original as GameObject;
+            if (!src)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
@@ -503,11 +477,6 @@ namespace UnityEngine
                 }
                 else
                 {
-                    t.localPosition = src.transform.position;
-                    t.localRotation = src.transform.rotation;
-                }
-                if (place)
-                {
                     t.position = position;
                     t.rotation = rotation;
                 }
@@ -516,7 +485,7 @@ namespace UnityEngine
             {
                 EndBuild();
             }
-            return (T)map[o];
+            return (T)map[src];
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<Component> sources)

@@ -13,8 +13,6 @@ namespace UnityEngine
 
     public class Object
     {
-        static int lastId;
-        [NonSerialized] readonly int id = ++lastId;
         [NonSerialized] string objectName = "";
         [NonSerialized] internal bool destroyed;
 
@@ -26,8 +24,7 @@ namespace UnityEngine
 
         internal virtual bool Alive => !destroyed;
 
-        public int GetInstanceID() => id;
-        public override int GetHashCode() => id;
+        public override int GetHashCode() => base.GetHashCode();
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
@@ -36,8 +33,8 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, false, default, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, default, default);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, position, rotation);
 
         public static void Destroy(Object obj) => Engine.DestroyLater(obj);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
@@ -47,7 +44,7 @@ namespace UnityEngine
             GameObject g = target as GameObject ?? (target as Component)?.gameObject;
             if (g is not null)
             {
-                g.transform.root.gameObject.keep = true;
+                g.keep = true;
             }
         }
 
@@ -110,16 +107,14 @@ namespace UnityEngine
         public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
+        public T[] GetComponentsInChildren<T>() =>
+            Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
 
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SendMessage(string methodName, SendMessageOptions options) => Engine.Send(this, methodName, null);
 
-        // A path ("A/B") matches the end of an object's path; a leading '/' means from the root.
-        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.activeInHierarchy &&
-            (Engine.PathOf(g) == name.TrimStart('/') || (!name.StartsWith("/") && Engine.PathOf(g).EndsWith("/" + name))));
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 
         public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }

@@ -57,7 +57,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        internal static HashSet<(int, int)> touching = new HashSet<(int, int)>();
+        internal static HashSet<(CircleCollider2D, CircleCollider2D)> touching = new HashSet<(CircleCollider2D, CircleCollider2D)>();
 
         static bool Usable(Collider2D c) => c.Alive && c.enabled && c.go.activeInHierarchy;
         static Vector2 Center(Collider2D c) => c.transform.position;
@@ -81,7 +81,7 @@ namespace UnityEngine
             }
             CircleCollider2D[] cols = Engine.comps.OfType<CircleCollider2D>().Where(Usable).ToArray();
             Rigidbody2D[] bodies = cols.Select(c => c.attachedRigidbody).ToArray();
-            var now = new HashSet<(int, int)>();
+            var now = new HashSet<(CircleCollider2D, CircleCollider2D)>();
             for (int i = 0; i < cols.Length; i++)
             {
                 for (int j = i + 1; j < cols.Length; j++)
@@ -98,7 +98,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    var key = (a.GetInstanceID(), b.GetInstanceID());
+                    var key = (a, b);
                     now.Add(key);
                     if (touching.Contains(key))
                     {

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public Transform parent => parentT;
 
-        public Transform root => parentT is null ? this : parentT.root;
         public int childCount => children.Count;
 
         public Vector3 position
@@ -79,15 +78,7 @@ namespace UnityEngine
             }
         }
 
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (string part in path.Split('/'))
-            {
-                t = t?.children.FirstOrDefault(c => c.name == part);
-            }
-            return t;
-        }
+        public Transform Find(string name) => children.FirstOrDefault(c => c.name == name);
 
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 

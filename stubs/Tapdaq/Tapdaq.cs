@@ -119,15 +119,10 @@ namespace Tapdaq
             return wasReady;
         }
 
-#pragma warning disable CA2255
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void RegisterReset()
+        internal static void Reset()
         {
-            Engine.WorldReset += () =>
-            {
-                ready.Clear();
-                TDCallbacks.Reset();
-            };
+            ready.Clear();
+            TDCallbacks.Reset();
         }
     }
 }

@@ -287,20 +287,15 @@ namespace UnitySocial
             return board;
         }
 
-#pragma warning disable CA2255
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void RegisterReset()
+        internal static void Reset()
         {
-            Engine.WorldReset += () =>
-            {
-                sessionCount = 0;
-                active = lastEnded = challengeSession = null;
-                challenge = null;
-                sessions.Clear();
-                boards.Clear();
-                SocialCore.Reset();
-                Challenges.Reset();
-            };
+            sessionCount = 0;
+            active = lastEnded = challengeSession = null;
+            challenge = null;
+            sessions.Clear();
+            boards.Clear();
+            SocialCore.Reset();
+            Challenges.Reset();
         }
     }
 }
