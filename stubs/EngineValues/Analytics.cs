@@ -20,11 +20,13 @@ namespace UnityEngine.Analytics
 
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            string data = eventData == null ? ""
-                : " {" + string.Join(", ", eventData.Select(p => p.Key + "=" + Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}";
-            Engine.Print("[analytics] " + customEventName + data);
+            Engine.Print("[analytics] " + customEventName + Data(eventData));
             return AnalyticsResult.Ok;
         }
+
+        // " {key=value, ...}", or nothing without data
+        internal static string Data(IDictionary<string, object> eventData) => eventData == null ? ""
+            : " {" + string.Join(", ", eventData.Select(p => p.Key + "=" + Convert.ToString(p.Value, CultureInfo.InvariantCulture))) + "}";
 
         public static AnalyticsResult Transaction(string productId, decimal amount, string currency)
         {

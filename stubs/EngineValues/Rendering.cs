@@ -21,15 +21,13 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [System.NonSerialized]
-        private Dictionary<string, object> values;
-
-        private Dictionary<string, object> parameters => values ??= new Dictionary<string, object>();
+        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public void SetTrigger(string name) => parameters[name] = true;
         public void SetInteger(string name, int value) => parameters[name] = value;
         public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName, int layer, float normalizedTime)
         {
         }
     }

@@ -51,8 +51,7 @@ namespace UnitySocial
 
         public static void AnalyticsCustomEvent(string eventName, Dictionary<string, object> parameters)
         {
-            string data = parameters == null ? "" : " {" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + "}";
-            Service.Print("analytics " + eventName + data);
+            Service.Print("analytics " + eventName + UnityEngine.Analytics.Analytics.Data(parameters));
         }
 
         internal static void Reset()
@@ -148,7 +147,7 @@ namespace UnitySocial
             string err = s == null ? "no session has been played" : null;
             if (s != null)
             {
-                s.payload = (byte[])data.Clone();
+                s.payload = data;
             }
             Service.Print(s == null ? "store payload failed: " + err : "store payload " + data.Length + " bytes for " + s.id);
             Service.Next(() => callback?.Invoke(err));
