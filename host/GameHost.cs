@@ -22,9 +22,8 @@ namespace Host
 
         public static void Start(string scene)
         {
-            bool registered = Resources.LoadAll("RotatingAssets").Length > 0;
             sprites.Clear();
-            for (int level = 1; level <= 5 && !registered; level++)
+            for (int level = 1; level <= 5; level++)
             {
                 for (int stage = 1; stage <= GameScenes.MaxStage; stage++)
                 {

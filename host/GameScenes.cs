@@ -67,14 +67,14 @@ namespace Host
 
             TargetManager targets = Obj("TargetManager").AddComponent<TargetManager>();
             GameObject prefabs = Prefabs(targets.gameObject);
-            targets.TGroup1 = new[] { Target(prefabs, "Group1A", "RotateLeft", 1, 0), Target(prefabs, "Group1B", "RotateLeft", 2, 0) };
-            targets.TGroup2 = new[] { Target(prefabs, "Group2A", "RotateLeft", 3, 0), Target(prefabs, "Group2B", "RotateLeft", 2, 0, "RotateRight", 1, 0) };
-            targets.TGroup3 = new[] { Target(prefabs, "Group3A", "RotateLeft", 2, 1, "RotateRight", 1, 0) };
-            targets.TGroup4 = new[] { Target(prefabs, "Group4A", "RotateLeft", 2, 1, "RotateRight", 2, 0) };
+            targets.TGroup1 = new[] { Target(prefabs, "Group1A", ("RotateLeft", 1, 0)), Target(prefabs, "Group1B", ("RotateLeft", 2, 0)) };
+            targets.TGroup2 = new[] { Target(prefabs, "Group2A", ("RotateLeft", 3, 0)), Target(prefabs, "Group2B", ("RotateLeft", 2, 0), ("RotateRight", 1, 0)) };
+            targets.TGroup3 = new[] { Target(prefabs, "Group3A", ("RotateLeft", 2, 1), ("RotateRight", 1, 0)) };
+            targets.TGroup4 = new[] { Target(prefabs, "Group4A", ("RotateLeft", 2, 1), ("RotateRight", 2, 0)) };
             targets.Targets = new[]
             {
-                Target(prefabs, "FreeA", "RotateLeft", 2, 1, "RotateRight", 1, 1),
-                Target(prefabs, "FreeB", "RotateLeft", 1, 1, "RotateLeft2", 1, 0, "RotateRight", 2, 0),
+                Target(prefabs, "FreeA", ("RotateLeft", 2, 1), ("RotateRight", 1, 1)),
+                Target(prefabs, "FreeB", ("RotateLeft", 1, 1), ("RotateLeft2", 1, 0), ("RotateRight", 2, 0)),
             };
             player.deadFx = DeadFx(prefabs);
 
@@ -131,8 +131,8 @@ namespace Host
             Target[] chain =
             {
                 Target(steps, "Step1").GetComponent<Target>(),
-                Target(steps, "Step2", "RotateLeft", 1, 0).GetComponent<Target>(),
-                Target(steps, "Step3", "RotateLeft", 1, 1).GetComponent<Target>(),
+                Target(steps, "Step2", ("RotateLeft", 1, 0)).GetComponent<Target>(),
+                Target(steps, "Step3", ("RotateLeft", 1, 1)).GetComponent<Target>(),
             };
             for (int i = 0; i < chain.Length; i++)
             {
@@ -287,8 +287,8 @@ namespace Host
             return fx;
         }
 
-        // a planet; rotators given as (field, shields, spikes) triples
-        static GameObject Target(GameObject parent, string name, params object[] rotators)
+        // a planet with its rotators
+        static GameObject Target(GameObject parent, string name, params (string field, int shields, int spikes)[] rotators)
         {
             GameObject go = Obj(name, parent, 0f, 0f, "Target");
             Circle(go, 0.35f, true);
@@ -304,10 +304,9 @@ namespace Host
             target.Circle = Art(Obj("Circle", go), "planet").gameObject;
             target.Flash = Art(Obj("Flash", go), "flash").gameObject;
             target.Points = Obj("Points", go);
-            for (int i = 0; i < rotators.Length; i += 3)
+            foreach ((string field, int shields, int spikes) in rotators)
             {
-                string field = (string)rotators[i];
-                int shields = (int)rotators[i + 1], spikes = (int)rotators[i + 2], n = shields + spikes;
+                int n = shields + spikes;
                 GameObject rotator = Obj(field, go);
                 Art(rotator, "In_1." + n + (spikes > 0 ? "_Dead" : ""));
                 for (int k = 0; k < n; k++)

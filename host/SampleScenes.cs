@@ -2,7 +2,6 @@
 // button wiring each sample's scripts read.
 using GhostPlayerFeature;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using UnitySocial;
 using static Host.GameScenes;

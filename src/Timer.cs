@@ -91,9 +91,9 @@ public class Timer : MonoBehaviour
     private bool ShipOnPlanet(Transform ship)
     {
         float radius = GetComponent<CircleCollider2D>().radius * Mathf.Abs(originalScale.x);
-        for (Transform t = transform.parent; t != null; t = t.parent)
+        if (transform.parent != null)
         {
-            radius *= Mathf.Abs(t.localScale.x);
+            radius *= Mathf.Abs(transform.parent.lossyScale.x);
         }
         return Vector2.Distance(ship.position, transform.position) <= radius;
     }
