@@ -3,22 +3,16 @@ using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Issue 3, jobs a-e: the game run from the host's start with typed commands.
 [Collection("World")]
 public class GameJobsTests
 {
-    static string Scene => SceneManager.GetActiveScene().name;
-
     // a launch with the tutorial done (and hard difficulty if asked), then Play
     static void NewGame(bool hard = false)
     {
-        Harness.Fresh();
-        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, true);
-        ObscuredPrefs.SetBool(GlobalValue.difficulty, hard);
-        Harness.Start();
+        Harness.Launch(hard);
         Harness.Do("click Play");
     }
 
@@ -93,11 +87,11 @@ public class GameJobsTests
         Assert.Contains("[url] market://details?id=" + Application.identifier, output);
 
         Harness.Do("click Leaderboards", "wait 0.1");
-        Assert.Equal("leaderboards", Scene);
+        Assert.Equal("leaderboards", Harness.Scene);
         Harness.Do("click ContinueButton", "wait 0.1", "click Settings", "wait 0.1");
-        Assert.Equal("settings", Scene);
+        Assert.Equal("settings", Harness.Scene);
         Harness.Do("click Close", "wait 0.1");
-        Assert.Equal("play", Scene);
+        Assert.Equal("play", Harness.Scene);
         Assert.False(GameHost.Execute("back"));
 
         NewGame();
@@ -111,7 +105,7 @@ public class GameJobsTests
         Harness.Fresh();
         Harness.Start();
         Harness.Do("click Play", "wait 0.1");
-        Assert.Equal("tutorial", Scene);
+        Assert.Equal("tutorial", Harness.Scene);
 
         Harness.Do("tap", "wait 1.5", "wait 5");    // landed, then stayed until the planet shrank
         Assert.Contains("[audio] sfx_timeoutDeath", Harness.Output);
@@ -120,18 +114,18 @@ public class GameJobsTests
         Harness.Do("wait 3");
         Assert.Contains("Ship/ShipSprite", Harness.Screen());
 
-        for (int i = 0; i < 10 && Scene == "tutorial"; i++)
+        for (int i = 0; i < 10 && Harness.Scene == "tutorial"; i++)
         {
             Harness.Do("tap", "wait 1.5");
         }
-        Assert.Equal("play", Scene);
+        Assert.Equal("play", Harness.Scene);
         Assert.True(ObscuredPrefs.GetBool(GlobalValue.tutorialComplete));
         Assert.Equal(GameManager.GameState.Playing, GameManager.CurrentState);
 
         Harness.Fresh();
         Harness.Start("settings");
         Harness.Do("click Tutorial", "wait 0.1");
-        Assert.Equal("tutorial", Scene);
+        Assert.Equal("tutorial", Harness.Scene);
         Assert.False(ObscuredPrefs.GetBool(GlobalValue.tutorialComplete));
     }
 
@@ -145,7 +139,8 @@ public class GameJobsTests
         Harness.Do("wait 1", "TargetManager.getTimerDuration");
         Assert.Contains("UTDS: Target: sending score event", Harness.Output);
         Assert.Contains("TargetManager.getTimerDuration = 4.5", Harness.Output);
-        Assert.DoesNotContain("MainMenu/UI/Score: text=\"<sprite=0>\"", Harness.Screen());
+        Assert.True(GameManager.Score > 0);
+        Assert.Contains("MainMenu/UI/Score: text=\"" + ScoreManager.Instance.getScoreInTMSprite(GameManager.Score) + "\"", Harness.Screen());
         Assert.Equal(7, Count(Harness.Screen(), "/Circle: sprite=planet"));
         Assert.Equal(Count(Harness.Screen(), "Contain Targets/"), Count(Harness.Screen(), "Contain Targets/Group1"));
         Assert.True(Camera.main.transform.position.y > cameraY + 2);

@@ -2,29 +2,12 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Issue 3 jobs f–j, through the host's scenes and typed commands.
 [Collection("World")]
 public class GameOverJobsTests
 {
-    // a returning player (tutorial done) at the menu
-    static void Launch(bool restart = false)
-    {
-        Harness.Fresh(restart);
-        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, true);
-        Harness.Start(null);
-    }
-
-    // what the commands printed
-    static string Run(params string[] lines)
-    {
-        int mark = Engine.Transcript.Count;
-        Harness.Do(lines);
-        return string.Join("\n", Engine.Transcript.Skip(mark));
-    }
-
     // plays from the menu, lands until points are scored, then waits on that planet for the
     // time-out death and the continue popup (a rewarded video is ready after launch)
     static int ScoreAndTimeOut()
@@ -46,15 +29,10 @@ public class GameOverJobsTests
         return Regex.Match(Harness.Screen(), "ContinuePopUp/Countdown: text=\"(.*)\"").Groups[1].Value;
     }
 
-    static string Scene()
-    {
-        return SceneManager.GetActiveScene().name;
-    }
-
     [Fact]
     public void F_GameOverSavesScoresOffersContinueThenNameEntryOrGameOver()
     {
-        Launch();
+        Harness.Launch();
         int score = ScoreAndTimeOut();
         Assert.Equal(score, ObscuredPrefs.GetInt(GlobalValue.highScoreKey));
         Assert.Equal(score, ObscuredPrefs.GetInt(GlobalValue.lastScoreKey));
@@ -65,18 +43,18 @@ public class GameOverJobsTests
 
         // continued once, the next death offers no continue: a new local high score asks a name
         Harness.Do("click Yes", "wait 0.5", "tap", "wait 7");
-        Assert.Equal("leaderboards", Scene());
+        Assert.Equal("leaderboards", Harness.Scene);
         Assert.Contains("Leaderboards/EnterName/NameInput", Harness.Screen());
         int best = GameManager.Score;
 
         Harness.Do("quit");
-        Launch(restart: true);
+        Harness.Launch(restart: true);
         Assert.Equal(best, ScoreManager.Instance.getHighScore());
         Assert.Equal(best, ObscuredPrefs.GetInt(GlobalValue.lastScoreKey));
 
         // no new high score: "Game over" and back to the menu
         Harness.Do("click Play", "Player.DeathComesForUsAll", "wait 2", "click Yes", "wait 0.5");
-        string over = Run("Player.DeathComesForUsAll", "wait 2");
+        string over = Harness.Run("Player.DeathComesForUsAll", "wait 2");
         Assert.Contains("[audio] VO_Game over", over);
         Assert.DoesNotContain("pop up displayed", over);
         Assert.Contains("MainMenu/StartMenu/Play: [button]", Harness.Screen());
@@ -90,10 +68,11 @@ public class GameOverJobsTests
     [InlineData("wait 7.5")]
     public void G_ContinueYesRestartsWithTheScoreNoOrTimeOutEndsTheGame(string answer)
     {
-        Launch();
+        Harness.Launch();
         int score = ScoreAndTimeOut();
-        string shown = Run(answer, "wait 0.5");
         bool yes = answer == "click Yes";
+        GlobalValue.isRestart = !yes; // the end of the game clears it
+        string shown = Harness.Run(answer, "wait 0.5");
         Assert.Equal(yes, shown.Contains("[ad] rewarded video rewarded-video"));
         if (yes)
         {
@@ -103,22 +82,23 @@ public class GameOverJobsTests
         }
         else
         {
-            Assert.Equal("leaderboards", Scene());
+            Assert.Equal("leaderboards", Harness.Scene);
             Assert.False(GlobalValue.isRestart);
+            Assert.Equal(answer == "click No", shown.Contains("[audio] sfx_click")); // no click when the time runs out
         }
     }
 
     [Fact]
     public void H_LeaderboardsTakeNamesRankThemShareAndForceAnAdAfterEnoughGames()
     {
-        Launch();
+        Harness.Launch();
         GlobalValue.user = null; // not signed in: no social name to prefill
         int first = ScoreAndTimeOut();
         Harness.Do("click No", "wait 0.5", "LB_StandardHighScores.playerNameInputField = Ace", "click NameSubmit");
         Assert.Contains("Local/Name: text=\"Ace\\n", Harness.Screen());
         Assert.Contains("Local/Score: text=\"" + first + "\\n", Harness.Screen());
-        Assert.DoesNotContain("[ad] interstitial", Run("click ContinueButton", "wait 0.5"));
-        Assert.Equal("play", Scene());
+        Assert.DoesNotContain("[ad] interstitial", Harness.Run("click ContinueButton", "wait 0.5"));
+        Assert.Equal("play", Harness.Scene);
 
         int second = ScoreAndTimeOut();
         Harness.Do("click No", "wait 0.5");
@@ -126,7 +106,7 @@ public class GameOverJobsTests
         Harness.Do("LB_StandardHighScores.playerNameInputField =", "click NameSubmit");
         string names = second > first ? "Anon E. Mouse\\nAce\\n" : "Ace\\nAnon E. Mouse\\n";
         Assert.Contains("Local/Name: text=\"" + names, Harness.Screen());
-        string shared = Run("click ShareTwitter", "click ShareFacebook", "click ResetLeaderboard");
+        string shared = Harness.Run("click ShareTwitter", "click ShareFacebook", "click ResetLeaderboard");
         Assert.Contains("[share] twitter", shared);
         Assert.Contains("[share] facebook", shared);
         Assert.Contains("[analytics] leaderboards_ui_reset_local", shared);
@@ -135,18 +115,18 @@ public class GameOverJobsTests
         Assert.Equal(GlobalValue.maxGamesBeforeForcedAd - 1, GlobalValue.forcedAdCounter);
         ScoreAndTimeOut();
         Harness.Do("click No", "wait 0.5", "click NameSubmit");
-        Assert.Contains("[ad] interstitial interstitial", Run("click ContinueButton", "wait 0.5"));
-        Assert.Equal("play", Scene());
+        Assert.Contains("[ad] interstitial interstitial", Harness.Run("click ContinueButton", "wait 0.5"));
+        Assert.Equal("play", Harness.Scene);
         Assert.Equal(0, GlobalValue.forcedAdCounter);
     }
 
     [Fact]
     public void I_SettingsButtonsDoTheirWork()
     {
-        Launch();
+        Harness.Launch();
         Harness.Do("click Settings", "wait 0.1");
         Assert.Contains("Difficulty: sprite=difficulty_easy", Harness.Screen());
-        string done = Run("click Difficulty", "click Sound", "click MoreGames", "click Privacy", "click Terms",
+        string done = Harness.Run("click Difficulty", "click Sound", "click MoreGames", "click Privacy", "click Terms",
             "click Twitter", "click Facebook", "click Support", "click Restore");
         Assert.True(ObscuredPrefs.GetBool(GlobalValue.difficulty));
         Assert.False(GlobalValue.isSound);
@@ -165,9 +145,9 @@ public class GameOverJobsTests
         Assert.Contains("SettingsScreen/Debug: [button]", Harness.Screen());
         Assert.DoesNotContain("DebugScreen", Harness.Screen());
         Harness.Do("click Credits", "wait 0.1");
-        Assert.Equal("credits", Scene());
+        Assert.Equal("credits", Harness.Scene);
         Harness.Do("click Back", "wait 0.1");
-        Assert.Contains("[analytics] settings_ui_home", Run("click Close", "wait 0.1"));
+        Assert.Contains("[analytics] settings_ui_home", Harness.Run("click Close", "wait 0.1"));
         Assert.Contains("MainMenu/StartMenu/Play: [button]", Harness.Screen());
 
         Harness.Do("click Settings", "wait 0.1", "click Debug", "SettingsScene.startScoreInputField = 42", "click SaveStartScore", "wait 0.1");
@@ -179,13 +159,13 @@ public class GameOverJobsTests
     [Fact]
     public void J_PauseSendsGamesPlayedAndResumeReconnects()
     {
-        Launch();
+        Harness.Launch();
         Harness.Do("click Play", "quit");
-        Launch(restart: true);
+        Harness.Launch(restart: true);
         Harness.Do("click Play");
-        string paused = Run("pause");
+        string paused = Harness.Run("pause");
         Assert.Contains("[analytics] event_games_played_session {value=1}", paused);
         Assert.Contains("[analytics] event_games_played_total {value=2}", paused);
-        Assert.Contains("[analytics] tenjin connect", Run("resume"));
+        Assert.Contains("[analytics] tenjin connect", Harness.Run("resume"));
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
@@ -7,15 +6,6 @@ using Xunit;
 [Collection("World")]
 public class GameRulesTests
 {
-    // a returning player (tutorial done) at the menu; hard difficulty if asked
-    static void Launch(bool hard = false)
-    {
-        Harness.Fresh();
-        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, true);
-        ObscuredPrefs.SetBool(GlobalValue.difficulty, hard);
-        Harness.Start(null);
-    }
-
     // the loaded ad of that kind is used up while no listener reloads it or acts on its close
     static void UseUp(System.Action show, params Behaviour[] listeners)
     {
@@ -58,7 +48,7 @@ public class GameRulesTests
     [InlineData(0, true, "Free")]
     public void SpawnedTargetsComeFromTheGroupForScoreAndDifficulty(int score, bool hard, string group)
     {
-        Launch(hard);
+        Harness.Launch(hard);
         GlobalValue.continueScore = score;
         Harness.Do("click Play", "wait 0.2");
         Assert.Equal(score, GameManager.Score);
@@ -94,7 +84,7 @@ public class GameRulesTests
     [InlineData(200, "In_5.2", "In_5.3_Dead")]
     public void ShieldSpritesAreNamedForTheLevel(int score, string shield, string spikes)
     {
-        Launch();
+        Harness.Launch();
         GameManager.Score = score;
         Assert.Equal(shield, TargetManager.instance.GetShieldNameForLevelTypeAndSize("In", "2"));
         Assert.Equal(shield, GameManager.Instance.GetShieldSpriteForName("Out_1.2").name);
@@ -108,7 +98,7 @@ public class GameRulesTests
     [InlineData(true, false, true, false)]
     public void ContinueIsOfferedOnlyWithAVideoReadyAndNoneWatched(bool ready, bool voluntary, bool continued, bool offered)
     {
-        Launch();
+        Harness.Launch();
         Harness.Do("click Play");
         if (!ready)
         {
@@ -128,7 +118,7 @@ public class GameRulesTests
     [InlineData(0, false, false, false)]
     public void ForcedInterstitialAfterEnoughGamesResetsTheCounter(int gamesOverMax, bool voluntary, bool ready, bool shown)
     {
-        Launch();
+        Harness.Launch();
         Harness.Do("click Leaderboards", "wait 0.1");
         LB_StandardHighScores screen = Object.FindObjectOfType<LB_StandardHighScores>();
         if (!ready)
@@ -138,10 +128,9 @@ public class GameRulesTests
         int counter = GlobalValue.maxGamesBeforeForcedAd + gamesOverMax;
         GlobalValue.forcedAdCounter = counter;
         GlobalValue.voluntaryAdShownLastGame = voluntary;
-        int mark = Engine.Transcript.Count;
-        Harness.Do("click ContinueButton", "wait 0.1");
-        Assert.Equal(shown, Engine.Transcript.Skip(mark).Contains("[ad] interstitial interstitial"));
+        string printed = Harness.Run("click ContinueButton", "wait 0.1");
+        Assert.Equal(shown, printed.Split('\n').Contains("[ad] interstitial interstitial"));
         Assert.Equal(shown ? 0 : counter, GlobalValue.forcedAdCounter);
-        Assert.Equal("play", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("play", Harness.Scene);
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GhostPlayerFeature;
@@ -55,6 +56,15 @@ public static class Harness
         GameHost.Start(scene);
     }
 
+    // a returning player (tutorial done) at the menu; hard difficulty if asked
+    public static void Launch(bool hard = false, bool restart = false)
+    {
+        Fresh(restart);
+        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, true);
+        ObscuredPrefs.SetBool(GlobalValue.difficulty, hard);
+        Start();
+    }
+
     public static void Do(params string[] lines)
     {
         foreach (string line in lines)
@@ -62,6 +72,16 @@ public static class Harness
             GameHost.Execute(line);
         }
     }
+
+    // what the commands printed
+    public static string Run(params string[] lines)
+    {
+        int mark = Engine.Transcript.Count;
+        Do(lines);
+        return string.Join("\n", Engine.Transcript.Skip(mark));
+    }
+
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
     public static string Output => string.Join("\n", Engine.Transcript);
 

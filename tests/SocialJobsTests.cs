@@ -1,7 +1,6 @@
 // Issue 4's social jobs a-d, run through the host's scenes and commands on the Unity Social stand-in.
 using System.Linq;
 using System.Text.RegularExpressions;
-using CodeStage.AntiCheat.ObscuredTypes;
 using GhostPlayerFeature;
 using UnitySocial;
 using Xunit;
@@ -9,14 +8,6 @@ using Xunit;
 [Collection("World")]
 public class SocialJobsTests
 {
-    static void Launch(bool hard = false)
-    {
-        Harness.Fresh();
-        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, true);
-        ObscuredPrefs.SetBool(GlobalValue.difficulty, hard);
-        Harness.Start(null);
-    }
-
     // one game from the menu: land `taps` times, let the planet time out, say no to the continue
     // offer, enter the prefilled name when asked, and back to the menu
     static void PlayGame(int taps)
@@ -26,6 +17,12 @@ public class SocialJobsTests
         {
             Harness.Do("tap", "wait 1");
         }
+        EndGame();
+    }
+
+    // the planet times out, no continue, the prefilled name entered when asked, back to the menu
+    static void EndGame()
+    {
         Harness.Do("wait 15");
         if (Harness.Screen().Contains("NameSubmit"))
         {
@@ -42,7 +39,7 @@ public class SocialJobsTests
     [Fact]
     public void LaunchSignsInPrefillsTheNameAndShowsTheSocialButtonAfterAGame()
     {
-        Launch();
+        Harness.Launch();
         Assert.Contains("[social] signed in as Player1234", Harness.Output);
         Assert.Equal("Player1234", GlobalValue.user.username);
         Assert.DoesNotContain("utdsQuickMatch", Harness.Screen());
@@ -57,7 +54,7 @@ public class SocialJobsTests
     [Fact]
     public void GameEndSendsTheScoreEventsEndsTheSessionAndStoresTheGhost()
     {
-        Launch(hard: true);
+        Harness.Launch(hard: true);
         PlayGame(1);
 
         string output = Harness.Output;
@@ -72,13 +69,15 @@ public class SocialJobsTests
         byte[] replay = null;
         PlaySession.LoadPayload("session-1", (err, payload) => replay = ByteArrayDictionary.FromArray(payload.data).GetArray("replay"));
         Harness.Do("wait 0.1");
-        Assert.NotEmpty(replay);
+        string[] events = EventEntry.FromByteArray(replay).Select(e => e.eventName).ToArray();
+        Assert.Equal("begin", events.First());
+        Assert.Equal("end", events.Last());
     }
 
     [Fact]
     public void LeaderboardTabsListEarlierSessionsRankedWithFormattedNames()
     {
-        Launch();
+        Harness.Launch();
         PlayGame(1);
         PlayGame(3);
         Harness.Do("click Leaderboards", "wait 1");
@@ -99,7 +98,7 @@ public class SocialJobsTests
     [Fact]
     public void QuickMatchReplaysTheStoredGhostOrFailsWithoutAStoredGame()
     {
-        Launch();
+        Harness.Launch();
         PlayGame(2);
         Harness.Do("click utdsQuickMatch", "wait 0.5");
         Assert.Contains("[social] quick match against session-1", Harness.Output);
@@ -109,11 +108,8 @@ public class SocialJobsTests
 
         Harness.Do("tap");
         Assert.True(GhostManager.replaying.isReplaying);
-        Harness.Do("wait 1", "wait 15");
-        if (Harness.Screen().Contains("NameSubmit"))
-        {
-            Harness.Do("click NameSubmit", "click ContinueButton", "wait 3");
-        }
+        Harness.Do("wait 1");
+        EndGame();
         Assert.Contains("[social] challenge Beat my score ended", Harness.Output);
         Assert.False(GlobalValue.isChallengeMode);
 
