@@ -35,6 +35,7 @@ public class Player : MonoBehaviour
     private float deathPause = 3f;
 
     private Transform lastCaughtTarget;
+    private Vector3 startPosition;
 
 
     void Awake()
@@ -54,6 +55,7 @@ public class Player : MonoBehaviour
     {
         rig = GetComponent<Rigidbody2D>();
         anim = GetComponent<Animator>();
+        startPosition = transform.position;
     }
 
     void Update()
@@ -223,7 +225,7 @@ public class Player : MonoBehaviour
 
     bool checkForSpinOut()
     {
-        LayerMask layerMask = LayerMask.NameToLayer("DeadZone");
+        LayerMask layerMask = 1 << LayerMask.NameToLayer("DeadZone");
 
         Vector2 direction = GetComponent<Rigidbody2D>().velocity;
         RaycastHit2D hit = Physics2D.Raycast(transform.position, direction, 100, layerMask.value);
@@ -315,7 +317,8 @@ public class Player : MonoBehaviour
     {
 
         yield return new WaitForSeconds(deathPause);
-        currentPlayerTargetCollision.transform.parent.parent.SendMessage("ResumeTarget", currentPlayerTargetCollision.gameObject, SendMessageOptions.DontRequireReceiver);
+        if (currentPlayerTargetCollision != null)
+            currentPlayerTargetCollision.transform.parent.parent.SendMessage("ResumeTarget", currentPlayerTargetCollision.gameObject, SendMessageOptions.DontRequireReceiver);
         Hidden(false);
         enabled = true;
         if (tutorialSpikeDeath)
@@ -384,7 +387,8 @@ public class Player : MonoBehaviour
 
         yield return new WaitForSeconds(deathPause);
 
-        transform.position = lastCaughtTarget.position;
+        transform.position = lastCaughtTarget != null ? lastCaughtTarget.position : startPosition;
+        rig.velocity = Vector2.zero;
 
         Hidden(false);
 

@@ -23,7 +23,7 @@ public class ScoreDisplay : MonoBehaviour
         if (other.gameObject.CompareTag("ScorePoint"))
         {
             other.gameObject.SetActive(false);
-            Destroy(other);
+            Destroy(other.gameObject);
 
             anim.Play("PulseScore", -1, 0f);
             anim.SetTrigger("PulseScore");

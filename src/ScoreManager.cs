@@ -29,6 +29,7 @@ public class ScoreManager : SingletonPersistent<ScoreManager>
         {
             _highScore = 0;
         }
+        _lastScore = ObscuredPrefs.GetInt(mUserLastScoreKey, 0);
     }
 
     public int getHighScore()

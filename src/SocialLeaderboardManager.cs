@@ -160,7 +160,7 @@ public class SocialLeaderboardManager : MonoBehaviour
 		}
 
 
-		username = Regex.Replace (username, @"[^\w\._]", "");
+		username = Regex.Replace (username ?? "", @"[^\w\._]", "");
 
 		if (username.Length > maxNameLength)
 			username = username.Substring (0, maxNameLength);

@@ -150,7 +150,9 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 
 		StartCoroutine(SoundManager.FadeOut(srcOut, 2));
 		srcIn.clip = gameMusics[currentMusicLevel];
-		StartCoroutine(SoundManager.FadeIn(srcIn, 2));
+		if (GlobalValue.isMusic) {
+			StartCoroutine(SoundManager.FadeIn(srcIn, 2));
+		}
 	}
 
 	public void toggleSoundOnOff() {
@@ -192,7 +194,7 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 		ambientClip = ambients[UnityEngine.Random.Range(0, ambients.Length)];
 
 		if (ambientClip.name == lastAmbient) {
-			getRandomAmbient(ambientClip.name);
+			ambientClip = getRandomAmbient(ambientClip.name);
 		}
 		return ambientClip;
 	}
@@ -380,7 +382,7 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 
 	public static IEnumerator FadeOut (AudioSource audioSource, float FadeTime) {
         if (!audioSource.isPlaying) {
-            yield return null;
+            yield break;
         }
 
 		float startVolume = audioSource.volume;

@@ -186,7 +186,7 @@ public class TargetManager : MonoBehaviour
 	public string GetShieldNameForLevelTypeAndSize(string shieldType, string shieldSize)
 	{
 		var levelName = GameManager.Instance.GetCurrentLevel();
-		return $"In_{levelName}.{shieldSize}" + (shieldSize.Contains("Dead") ? "_Dead" : string.Empty);
+		return $"In_{levelName}.{shieldSize}" + (shieldType.Contains("Dead") || shieldSize.Contains("Dead") ? "_Dead" : string.Empty);
 	}
 
 }

@@ -122,6 +122,20 @@ public class GameJobsTests
         Assert.True(ObscuredPrefs.GetBool(GlobalValue.tutorialComplete));
         Assert.Equal(GameManager.GameState.Playing, GameManager.CurrentState);
 
+        // out of bounds before any planet was caught: the ship comes back to its start and stays there
+        Harness.Fresh();
+        Harness.Start("tutorial");
+        Player ship = Object.FindObjectOfType<Player>();
+        Vector3 start = ship.transform.position;
+        GameObject.Find("Step1").transform.position = new Vector3(100f, start.y, 0f);
+        Harness.Do("wait 0.1", "tap", "wait 1");
+        Assert.Contains("[audio] sfx_bounceDeath", Harness.Output);
+        Harness.Do("wait 2.5");
+        Assert.True(ship.enabled);
+        Assert.Contains("Ship/ShipSprite", Harness.Screen());
+        Assert.Equal(Vector2.zero, ship.GetComponent<Rigidbody2D>().velocity);
+        Assert.Equal(start, ship.transform.position);
+
         Harness.Fresh();
         Harness.Start("settings");
         Harness.Do("click Tutorial", "wait 0.1");
@@ -169,6 +183,14 @@ public class GameJobsTests
         Assert.Contains("[audio] music_game_2", Harness.Output);
         Assert.Contains("RotateLeft: sprite=In_2.", Harness.Screen());
         Assert.Equal(2, Object.FindObjectOfType<Player>().GetComponent<Animator>().GetInteger("ShipLevel"));
+
+        // with the sound off the next level's music stays silent
+        Harness.Fresh();
+        ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, true);
+        Harness.Start("settings");
+        Harness.Do("click Sound", "click Debug", "SettingsScene.startScoreInputField = 60", "click SaveStartScore", "wait 0.5");
+        Assert.Equal(60, GameManager.Score);
+        Assert.DoesNotContain("[audio] music_game_", Harness.Output);
     }
 
     [Fact]
@@ -191,6 +213,7 @@ public class GameJobsTests
         // hang time: the ship flies on into nothing after a bounce (no jump waits long enough to time out)
         string hangTime = GameWith("[audio] sfx_timeoutDeath");
         Assert.Contains("[audio] sfx_bounce_", hangTime);
+        Assert.Equal(1, Count(hangTime, "[audio] sfx_timeoutDeath"));
         Assert.Equal(GameManager.GameState.Dead, GameManager.CurrentState);
         Harness.Do("wait 1");
         Assert.Contains("DeadFx(Clone): sprite=explosion", Harness.Screen());

@@ -87,6 +87,7 @@ public class GameRulesTests
         Harness.Launch();
         GameManager.Score = score;
         Assert.Equal(shield, TargetManager.instance.GetShieldNameForLevelTypeAndSize("In", "2"));
+        Assert.Equal(spikes, TargetManager.instance.GetShieldNameForLevelTypeAndSize("Dead", "3"));
         Assert.Equal(shield, GameManager.Instance.GetShieldSpriteForName("Out_1.2").name);
         Assert.Equal(spikes, GameManager.Instance.GetShieldSpriteForName("In_1.3_Dead").name);
     }

@@ -79,6 +79,9 @@ public class GhostLibraryTests
         GhostManager.replaying.Reset();
         Assert.False(GhostManager.replaying.hasReplayData);
         Assert.Empty(EventEntry.FromByteArray(new byte[8]));
+        GhostManager.replaying.Load(EventEntry.ToByteArray(new EventEntry[0]));
+        Assert.False(GhostManager.replaying.hasReplayData);
+        Assert.Equal(0f, GhostManager.replaying.duration);
     }
 
     [Fact]
@@ -170,13 +173,28 @@ public class GhostLibraryTests
         Assert.Same(GhostManager.GetPlayer(3), GhostManager.GetPlayer(3));
         var got = new List<int>();
         GhostManager.replaying.Subscribe("gem", e => got.Add(e.valueInt));
+        GhostManager.GetPlayer(0).Subscribe("gem", e => got.Add(-e.valueInt));
 
         NewGhostManager();
         byte[] data = Record((0.1f, () => GhostManager.recording.SendEvent("gem", 5)));
         GhostManager.replaying.Load(data);
         GhostManager.replaying.Start();
         Engine.Run(0.5f);
-        Assert.Equal(new[] { 5 }, got);
+        Assert.Equal(new[] { -5, 5 }, got);
+
+        // two players: a player's waiting listener reaches that player, one made through replaying reaches each
+        Harness.Fresh();
+        var two = new List<string>();
+        GhostManager.GetPlayer(1).Subscribe("gem", e => two.Add("p1:" + e.valueInt));
+        GhostManager.replaying.Subscribe("gem", e => two.Add("all:" + e.valueInt));
+        Engine.Build(() => new GameObject("GhostManager").AddComponent<GhostManager>().playersCount = 2);
+        Engine.Frame();
+        data = Record((0.1f, () => GhostManager.recording.SendEvent("gem", 7)));
+        GhostManager.GetPlayer(0).Load(data);
+        GhostManager.GetPlayer(1).Load(data);
+        GhostManager.replaying.Start();
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "all:7", "all:7", "p1:7" }, two.OrderBy(s => s));
     }
 
     [Fact]

@@ -467,21 +467,21 @@ namespace GhostPlayerFeature
             else
             {
                 this.m_ReplayManager = new AggregatedReplayingManager(this);
+            }
 
-                foreach(var test in s_FakeMap)
+            foreach(var test in s_FakeMap)
+            {
+                var player = GetPlayer(test.Key);
+                if( player != null )
                 {
-                    var player = GetPlayer(test.Key);
-                    if( player != null )
+                    foreach( var sub in test.Value.subscriptions)
                     {
-                        foreach( var sub in test.Value.subscriptions)
-                        {
-                            player.Subscribe(sub.Key, sub.Value);
-                        }
+                        player.Subscribe(sub.Key, sub.Value);
                     }
                 }
-
-                s_FakeMap.Clear();
             }
+
+            s_FakeMap.Clear();
         }
 
         void Awake()
@@ -492,6 +492,7 @@ namespace GhostPlayerFeature
                 return;
             }
 
+            m_Instance = this;
             ApplyReplayerChanges();
             this.m_RecordingManager = CreateRecordingManager();
 
@@ -500,12 +501,14 @@ namespace GhostPlayerFeature
             this.m_RecordingManager.expectedEventTypeCount = expectedEventTypeCount;
             this.m_RecordingManager.ApplySettings();
 
-            m_Instance = this;
             DontDestroyOnLoad(this);
 
             foreach( var s in s_FakeImplementation.subscriptions)
             {
-                replaying.Subscribe(s.Key, s.Value);
+                foreach( var player in m_ReplayManagers)
+                {
+                    player.Subscribe(s.Key, s.Value);
+                }
             }
 
             s_FakeImplementation.subscriptions.Clear();

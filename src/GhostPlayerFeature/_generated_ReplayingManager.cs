@@ -70,8 +70,8 @@ namespace GhostPlayerFeature
 			m_StreamableEventsKeys.Clear();
 			m_StreamableEvents.Clear();
 			m_EventEntries.AddRange(EventEntry.FromByteArray(replay));
-			// Last() throws on an empty replay. The duration is the time of the final entry.
-			m_Duration = m_EventEntries.Last().time;
+			// The duration is the time of the final entry, 0 for an empty replay.
+			m_Duration = m_EventEntries.Count != 0 ? m_EventEntries.Last().time : 0.0f;
 			//	Prepare buffers for streams
 			for (int i = 0; i < m_EventEntries.Count; ++i)
 			{
