@@ -15,9 +15,9 @@ public class GhostLibraryTests
         Harness.Fresh();
     }
 
-    static void NewGhostManager()
+    static void NewGhostManager(int players = 1)
     {
-        Engine.Build(() => new GameObject("GhostManager").AddComponent<GhostManager>());
+        Engine.Build(() => new GameObject("GhostManager").AddComponent<GhostManager>().playersCount = players);
         Engine.Frame();
     }
 
@@ -187,8 +187,7 @@ public class GhostLibraryTests
         var two = new List<string>();
         GhostManager.GetPlayer(1).Subscribe("gem", e => two.Add("p1:" + e.valueInt));
         GhostManager.replaying.Subscribe("gem", e => two.Add("all:" + e.valueInt));
-        Engine.Build(() => new GameObject("GhostManager").AddComponent<GhostManager>().playersCount = 2);
-        Engine.Frame();
+        NewGhostManager(2);
         data = Record((0.1f, () => GhostManager.recording.SendEvent("gem", 7)));
         GhostManager.GetPlayer(0).Load(data);
         GhostManager.GetPlayer(1).Load(data);
