@@ -110,13 +110,13 @@ public class GameManager : SingletonPersistent<GameManager> {
             int gamesPlayedInSession = ObscuredPrefs.GetInt(GlobalValue.gamesPlayedThisSession);
             Dictionary<string, object> eventDataSession = new Dictionary<string, object>();
             eventDataSession.Add("value", gamesPlayedInSession);
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_GAMES_PLAYED_SESSION, eventDataSession);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_GAMES_PLAYED_SESSION, eventDataSession);
 
 
             int gamesPlayedInTotal = ObscuredPrefs.GetInt(GlobalValue.totalGamesPlayed);
             Dictionary<string, object> eventDataTotal = new Dictionary<string, object>();
             eventDataTotal.Add("value", gamesPlayedInTotal);
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_GAMES_PLAYED_TOTAL, eventDataTotal);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_GAMES_PLAYED_TOTAL, eventDataTotal);
         }
         else
         {
@@ -185,7 +185,7 @@ public class GameManager : SingletonPersistent<GameManager> {
     {
         state = GameState.Playing;
 
-        SingletonPersistent<SoundManager>.Instance.SwitchToGamePlayLoop();
+        SoundManager.Instance.SwitchToGamePlayLoop();
         shipLevel = 1;
 
         int sessionCount = ObscuredPrefs.GetInt(GlobalValue.gamesPlayedThisSession);

@@ -112,13 +112,13 @@ public class LB_StandardHighScores : MonoBehaviour {
         if (e.IsInterstitialEvent())
         {
             // Matches the PauseForAd call made just before ShowInterstitial.
-            SingletonPersistent<SoundManager>.Instance.ResumeFromAd ();
+            SoundManager.Instance.ResumeFromAd ();
             // Preloads the next interstitial with the same tag so isInterstitialReady can pass on
             // a later visit.
             Tapdaq.AdManager.LoadInterstitial (e.tag);
 			// When the ad is shown, ContinueButton skips this and goToMainMenu, so they run here
 			// once the ad closes.
-			SingletonPersistent<GameManager>.Instance.endHeyPlaySession ();
+			GameManager.Instance.endHeyPlaySession ();
 			goToMainMenu ();
         }
 
@@ -130,19 +130,19 @@ public class LB_StandardHighScores : MonoBehaviour {
 	/// </summary>
 	public void ContinueButton ()
     {
-		SingletonPersistent<SoundManager>.Instance.PlayButtonClick ();
+		SoundManager.Instance.PlayButtonClick ();
 
         // All three must hold: no voluntary ad last game, enough games counted, and an
         // interstitial already loaded. Otherwise go straight to the menu.
-        if (!GlobalValue.voluntaryAdShownLastGame && GlobalValue.forcedAdCounter >= (int)GlobalValue.maxGamesBeforeForcedAd && SingletonPersistent<AdsManager>.Instance.isInterstitialReady ())
+        if (!GlobalValue.voluntaryAdShownLastGame && GlobalValue.forcedAdCounter >= (int)GlobalValue.maxGamesBeforeForcedAd && AdsManager.Instance.isInterstitialReady ())
         {
             // The counter restarts only when a forced ad is actually shown.
             GlobalValue.forcedAdCounter = 0;
-            SingletonPersistent<SoundManager>.Instance.PauseForAd ();
+            SoundManager.Instance.PauseForAd ();
             Tapdaq.AdManager.ShowInterstitial ("interstitial");
         } else
         {
-			SingletonPersistent<GameManager>.Instance.endHeyPlaySession ();
+			GameManager.Instance.endHeyPlaySession ();
 			goToMainMenu ();
 		}
     }
@@ -154,7 +154,7 @@ public class LB_StandardHighScores : MonoBehaviour {
     {
         // The restart flag and the Menu state are set before the load so the next scene starts in
         // menu mode.
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent ((string)GlobalValue.LEADERBOARDS_UI_HOME, null);
+        AnalyticsManager.Instance.LogEvent ((string)GlobalValue.LEADERBOARDS_UI_HOME, null);
 
         GlobalValue.isRestart = false;
         GameManager.CurrentState = GameManager.GameState.Menu;
@@ -180,7 +180,7 @@ public class LB_StandardHighScores : MonoBehaviour {
 
         // The shared text uses the stored best score from the ScoreManager singleton, not this
         // game's score.
-        highScore = SingletonPersistent<ScoreManager>.Instance.getHighScore ().ToString ();
+        highScore = ScoreManager.Instance.getHighScore ().ToString ();
         shareText = "I got a new high score of "+highScore+" in Another Space Game.  Can you beat it?";
 
 
@@ -189,7 +189,7 @@ public class LB_StandardHighScores : MonoBehaviour {
         // straight from the launch, shows the list without asking for a name again.
         if (newHighScore && finalGameScore != 0 && !GlobalValue.isRestart && GameManager.LastGameState != GameManager.GameState.Launching)
         {
-			SingletonPersistent<SoundManager>.Instance.PlaySfx ("VO_new high score");
+			SoundManager.Instance.PlaySfx ("VO_new high score");
 
             // Stays hidden until NameSubmit turns it back on, so the player cannot leave before
             // submitting.
@@ -338,7 +338,7 @@ public class LB_StandardHighScores : MonoBehaviour {
     public void NameSubmit ()
     {
 
-		SingletonPersistent<SoundManager>.Instance.PlayButtonClick ();
+		SoundManager.Instance.PlayButtonClick ();
 
         HideEnterNamePanel ();
 
@@ -366,13 +366,13 @@ public class LB_StandardHighScores : MonoBehaviour {
 		if (playerName.Length > 0) {
 
 			// track that a player entered a high score name
-			SingletonPersistent<AnalyticsManager>.Instance.LogEvent (GlobalValue.EVENT_HIGH_SCORE_NAME_ENTERED, new System.Collections.Generic.Dictionary<string, object> {
+			AnalyticsManager.Instance.LogEvent (GlobalValue.EVENT_HIGH_SCORE_NAME_ENTERED, new System.Collections.Generic.Dictionary<string, object> {
 				{"highScoreName", playerName}
 			});
 		}
 
 		// track that a player tried to save a new high score
-		SingletonPersistent<AnalyticsManager>.Instance.LogEvent (GlobalValue.EVENT_NEW_HIGH_SCORE, new System.Collections.Generic.Dictionary<string, object> {
+		AnalyticsManager.Instance.LogEvent (GlobalValue.EVENT_NEW_HIGH_SCORE, new System.Collections.Generic.Dictionary<string, object> {
 			{ "highScoreValue", finalGameScore }
 		});
 
@@ -391,13 +391,13 @@ public class LB_StandardHighScores : MonoBehaviour {
 	public void ResetLeaderboard(){
  
 		// Only logs the event; no scores are cleared here.
-		SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.LEADERBOARDS_UI_RESET_LOCAL);
+		AnalyticsManager.Instance.LogEvent(GlobalValue.LEADERBOARDS_UI_RESET_LOCAL);
 
 	}//end of ResetLeaderboard func
 
 	public void ResetLeaderboardNoUI(){
 
-		SingletonPersistent<SoundManager>.Instance.PlayButtonClick ();
+		SoundManager.Instance.PlayButtonClick ();
 	}
 
     private void ResetLdbNoUI (IOSDialogResult result)
@@ -407,10 +407,10 @@ public class LB_StandardHighScores : MonoBehaviour {
             case IOSDialogResult.YES:
                 // Scores are cleared without refreshing the shown text.
                 _scoreManager.ResetAllScores ();
-                SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_YES);
+                AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_YES);
                 break;
             case IOSDialogResult.NO:
-                SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_NO);
+                AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_NO);
                 break;
         }
     }
@@ -423,10 +423,10 @@ public class LB_StandardHighScores : MonoBehaviour {
                 // Refreshes after clearing so the removed entries disappear from the screen.
                 _scoreManager.ResetAllScores ();
                 UpdateUIText ();
-                SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_YES);
+                AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_YES);
                 break;
             case IOSDialogResult.NO:
-                SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_NO);
+                AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_RESET_LOCAL_NO);
                 break;
         }
     }
@@ -444,10 +444,10 @@ public class LB_StandardHighScores : MonoBehaviour {
 	/// </summary>
 	public void ShareTwitter(){
 		
-		SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+		SoundManager.Instance.PlayButtonClick();
 
 		// track events
-		SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_PLAY_TW_SCORE_SHARED);
+		AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_PLAY_TW_SCORE_SHARED);
 
         IOSSocialManager.Instance.TwitterPost (shareText, "http://www.game-studio.example", null);
 	}
@@ -457,10 +457,10 @@ public class LB_StandardHighScores : MonoBehaviour {
 	/// </summary>
 	public void ShareFacebook(){
 		
-		SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+		SoundManager.Instance.PlayButtonClick();
 
 		// track events
-		SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_PLAY_FB_SCORE_SHARED);
+		AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_PLAY_FB_SCORE_SHARED);
 		
         // System.Uri throws if fbShareLink is not an absolute URI.
         FB.ShareLink (new System.Uri (GlobalValue.fbShareLink), "Another Space Game", shareText, null, null);

@@ -67,16 +67,16 @@ public class Player : MonoBehaviour
             moveBack = false;
         }
 
-        if (SingletonPersistent<GameManager>.Instance.didShipLevelUp())
+        if (GameManager.Instance.didShipLevelUp())
         {
-            anim.SetInteger("ShipLevel", int.Parse(SingletonPersistent<GameManager>.Instance.GetCurrentLevel()));
+            anim.SetInteger("ShipLevel", int.Parse(GameManager.Instance.GetCurrentLevel()));
             anim.SetTrigger("ShipEvolve");
             anim.SetTrigger("ShipLevelUpFlash");
         }
 
-        if (SingletonPersistent<GameManager>.Instance.didMusicLevelUp())
+        if (GameManager.Instance.didMusicLevelUp())
         {
-            SingletonPersistent<SoundManager>.Instance.transitionToNextLevel();
+            SoundManager.Instance.transitionToNextLevel();
         }
 
         Debug.DrawLine(transform.position, GetComponent<Rigidbody2D>().velocity, Color.red);
@@ -88,7 +88,7 @@ public class Player : MonoBehaviour
         LookAtTarget();
         rig.AddRelativeForce(new Vector2(0, speed));
         isFlying = true;
-        SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_jump", 0.2f);
+        SoundManager.Instance.PlaySfx("sfx_jump", 0.2f);
     }
 
     private void LookAtTarget()
@@ -188,7 +188,7 @@ public class Player : MonoBehaviour
         {
            deathTypeSpinOut = true;
             tutorialOutOfBoundsDeath = deathTypeSpinOut;
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_DEATH_SPINOUT);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_DEATH_SPINOUT);
             DeathComesForUsAll();
         }
         else if (other.gameObject.CompareTag("Dead"))
@@ -205,7 +205,7 @@ public class Player : MonoBehaviour
         anim.SetTrigger("Hit");
         if (other.gameObject.CompareTag("Dead"))
         {
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.EVENT_DEATH_SPIKE);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.EVENT_DEATH_SPIKE);
             tutorialSpikeDeath = true;
             DeathComesForUsAll();
 
@@ -214,7 +214,7 @@ public class Player : MonoBehaviour
         }
         else
         {
-            SingletonPersistent<SoundManager>.Instance.PlayRandomBounceSound();
+            SoundManager.Instance.PlayRandomBounceSound();
             other.transform.parent.parent.SendMessage("SubtractPoint", SendMessageOptions.DontRequireReceiver);
         }
 
@@ -271,17 +271,17 @@ public class Player : MonoBehaviour
     public void Dead()
     {
         anim.SetInteger("ShipLevel", 1); //reset to default always on death
-        SingletonPersistent<GameManager>.Instance.GameOver();
+        GameManager.Instance.GameOver();
 
         if (tutorialSpikeDeath)
         {
             Instantiate(deadFx, transform.position, Quaternion.identity);
-            SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_spikeDeath");
+            SoundManager.Instance.PlaySfx("sfx_spikeDeath");
             gameObject.SetActive(false);
         }
         else if (deathTypeSpinOut)
         {
-            SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_bounceDeath");
+            SoundManager.Instance.PlaySfx("sfx_bounceDeath");
             Hidden(true);
             enabled = false;
             Instantiate(deadFx, transform.position, Quaternion.identity);
@@ -296,7 +296,7 @@ public class Player : MonoBehaviour
 
     IEnumerator playTimeoutDeathFx()
     {
-        SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_timeoutDeath");
+        SoundManager.Instance.PlaySfx("sfx_timeoutDeath");
         yield return new WaitForSeconds(.75f);
         Hidden(true);
         enabled = false;
@@ -306,7 +306,7 @@ public class Player : MonoBehaviour
 
     public void TutorialSpikeDeath()
     {
-        SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_spikeDeath");
+        SoundManager.Instance.PlaySfx("sfx_spikeDeath");
         Instantiate(deadFx, transform.position, Quaternion.identity);
         Hidden(true);
         enabled = false;
@@ -373,7 +373,7 @@ public class Player : MonoBehaviour
 
     public void TutorialOutOfBoundsDeath()
     {
-        SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_bounceDeath");
+        SoundManager.Instance.PlaySfx("sfx_bounceDeath");
         Instantiate(deadFx, transform.position, Quaternion.identity);
         Hidden(true);
         enabled = false;

@@ -43,9 +43,9 @@ public class SettingsScene : MonoBehaviour
         refreshDifficultyToggle();
         refreshSoundToggle();
 
-        SingletonPersistent<AdsManager>.Instance.HideBannerAd();
+        AdsManager.Instance.HideBannerAd();
 
-        if (!SingletonPersistent<AdsManager>.Instance.moreAppsAvailable)
+        if (!AdsManager.Instance.moreAppsAvailable)
         {
             MoreAppsButton.SetActive(false);
         }
@@ -67,14 +67,14 @@ public class SettingsScene : MonoBehaviour
 
     public void RestoreButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_RESTORE);
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_RESTORE);
+        SoundManager.Instance.PlayButtonClick();
     }
 
     public void CloseSettings()
     {
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_HOME);
+        SoundManager.Instance.PlayButtonClick();
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_HOME);
         GameManager.CurrentState = GameManager.GameState.Menu;
         SceneManager.LoadScene("play");
     }
@@ -101,7 +101,7 @@ public class SettingsScene : MonoBehaviour
 
     public void BackButtonPressed()
     {
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
 
         hideOtherScreens();
         showSettingsScreen();
@@ -110,18 +110,18 @@ public class SettingsScene : MonoBehaviour
 
     public void MoreGamesButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_MORE_GAMES);
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_MORE_GAMES);
 
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
 
-        SingletonPersistent<AdsManager>.Instance.ShowMoreGames();
+        AdsManager.Instance.ShowMoreGames();
     }
 
     public void CreditsScreenButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_CREDITS);
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_CREDITS);
 
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
 
         hideOtherScreens();
         hideSettingsScreen();
@@ -132,22 +132,22 @@ public class SettingsScene : MonoBehaviour
 
     public void PrivacyButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_PRIVACY);
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_PRIVACY);
+        SoundManager.Instance.PlayButtonClick();
         InAppBrowser.OpenURL(GlobalValue.privacyURL);
     }
 
     public void TOSButtonPressed()
     {
 
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_TOS);
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_TOS);
+        SoundManager.Instance.PlayButtonClick();
         InAppBrowser.OpenURL(GlobalValue.tosURL);
     }
 
     public void DebugScreenButtonPressed()
     {
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
 
         hideOtherScreens();
         hideSettingsScreen();
@@ -158,27 +158,27 @@ public class SettingsScene : MonoBehaviour
 
     public void OpenTwitterButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_TW);
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_TW);
 
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
         Application.OpenURL("twitter:///user?screen_name=pelneza");
 
     }
 
     public void OpenFBButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_FB);
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_FB);
 
-        SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_click");
+        SoundManager.Instance.PlaySfx("sfx_click");
         Application.OpenURL("fb://page/pelneza");
 
     }
 
     public void TutorialButtonPressed()
     {
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_TUTORIAL);
+        AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_TUTORIAL);
 
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
 
         ObscuredPrefs.SetBool(GlobalValue.tutorialComplete, false);
         ObscuredPrefs.Save();
@@ -187,17 +187,17 @@ public class SettingsScene : MonoBehaviour
 
     public void ToggleDifficultyPressed()
     {
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.PlayButtonClick();
 
         ObscuredPrefs.SetBool(GlobalValue.difficulty, !ObscuredPrefs.GetBool(GlobalValue.difficulty));
 
         if (ObscuredPrefs.GetBool(GlobalValue.difficulty))
         {
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_LEVEL_HARD);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_LEVEL_HARD);
         }
         else
         {
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_LEVEL_EASY);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_LEVEL_EASY);
         }
 
         refreshDifficultyToggle();
@@ -208,7 +208,7 @@ public class SettingsScene : MonoBehaviour
         // Debug mode test field, reset scores after stats have been read
         int newstartScore = int.Parse(startScoreInputField.text);
         GlobalValue.continueScore = newstartScore;
-        SingletonPersistent<GameManager>.Instance.Restart();
+        GameManager.Instance.Restart();
     }
 
     public void SaveTimeout()
@@ -232,17 +232,17 @@ public class SettingsScene : MonoBehaviour
 
     public void ToggleSound()
     {
-        SingletonPersistent<SoundManager>.Instance.toggleSoundOnOff();
-        SingletonPersistent<SoundManager>.Instance.PlayButtonClick();
+        SoundManager.Instance.toggleSoundOnOff();
+        SoundManager.Instance.PlayButtonClick();
         refreshSoundToggle();
 
         if (GlobalValue.isMusic)
         {
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_VOLUME_ON);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_VOLUME_ON);
         }
         else
         {
-            SingletonPersistent<AnalyticsManager>.Instance.LogEvent(GlobalValue.SETTINGS_UI_VOLUME_OFF);
+            AnalyticsManager.Instance.LogEvent(GlobalValue.SETTINGS_UI_VOLUME_OFF);
         }
     }
 

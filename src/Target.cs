@@ -52,14 +52,14 @@ public class Target : MonoBehaviour
         transform.localScale = Vector3.one * Random.Range(minScale, maxScale);
         
         // Color the outer circle top/bottom
-        Timer.GetComponent<SpriteRenderer>().color = SingletonPersistent<ColorManager>.Instance.outerCircle;
+        Timer.GetComponent<SpriteRenderer>().color = ColorManager.Instance.outerCircle;
         Color c = Timer.GetComponent<SpriteRenderer>().color;
         c.a = 0.2f;
         Timer.GetComponent<SpriteRenderer>().color = c;
 
         // Color the center circle and halo next to the ring
-        Circle.GetComponent<SpriteRenderer>().color = SingletonPersistent<ColorManager>.Instance.outerCircle;
-        Flash.GetComponent<SpriteRenderer>().color = SingletonPersistent<ColorManager>.Instance.outerCircle;
+        Circle.GetComponent<SpriteRenderer>().color = ColorManager.Instance.outerCircle;
+        Flash.GetComponent<SpriteRenderer>().color = ColorManager.Instance.outerCircle;
 
         speedLrand = Random.Range(speedLMin, speedLMax);
         speedRrand = Random.Range(speedRMin, speedRMax);
@@ -95,18 +95,18 @@ public class Target : MonoBehaviour
 
             SpawnPointCollectEffect(points);
 
-            SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_score_combo",.3f);
+            SoundManager.Instance.PlaySfx("sfx_score_combo",.3f);
         }
         else
         {
-            SingletonPersistent<SoundManager>.Instance.PlaySfx("sfx_land", 0.1f);
+            SoundManager.Instance.PlaySfx("sfx_land", 0.1f);
 
         }
     }
 
     private void SpawnPointCollectEffect(int scoredPoints)
     {
-        SingletonPersistent<GameManager>.Instance.CollectGemsAnimation(scoredPoints, this);
+        GameManager.Instance.CollectGemsAnimation(scoredPoints, this);
     }
 
     public void SubtractPoint()
@@ -152,32 +152,32 @@ public class Target : MonoBehaviour
         
     void setShieldImages()
     {
-        if (SingletonPersistent<GameManager>.Instance.GetCurrentLevel() == "1")
+        if (GameManager.Instance.GetCurrentLevel() == "1")
         {
             return;
         }
 
         if ((bool)RotateLeft) {
             Sprite oldSprite = RotateLeft.GetComponent<SpriteRenderer>().sprite;
-            RotateLeft.GetComponent<SpriteRenderer>().sprite = SingletonPersistent<GameManager>.Instance.GetShieldSpriteForName(oldSprite.name);
+            RotateLeft.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName(oldSprite.name);
         }
 
         if ((bool)RotateLeft2)
         {
             Sprite oldSprite = RotateLeft2.GetComponent<SpriteRenderer>().sprite;
-            RotateLeft2.GetComponent<SpriteRenderer>().sprite = SingletonPersistent<GameManager>.Instance.GetShieldSpriteForName (oldSprite.name);
+            RotateLeft2.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName (oldSprite.name);
         }
 
         if ((bool)RotateRight)
         {
             Sprite oldSprite = RotateRight.GetComponent<SpriteRenderer>().sprite;
-            RotateRight.GetComponent<SpriteRenderer>().sprite = SingletonPersistent<GameManager>.Instance.GetShieldSpriteForName (oldSprite.name);
+            RotateRight.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName (oldSprite.name);
         }
 
         if ((bool)RotateRight2)
         {
             Sprite oldSprite = RotateRight2.GetComponent<SpriteRenderer>().sprite;
-            RotateRight2.GetComponent<SpriteRenderer>().sprite = SingletonPersistent<GameManager>.Instance.GetShieldSpriteForName (oldSprite.name);
+            RotateRight2.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName (oldSprite.name);
         }
     }
 }

@@ -72,7 +72,7 @@ public class UnitySocialIntegrationController : MonoBehaviour
 
         GlobalValue.isChallengeMode = true;
 
-        SingletonPersistent<AnalyticsManager>.Instance.LogEvent( GlobalValue.EVENT_UNITY_SOCIAL_CHALLENGE_ACCEPTED, null );
+        AnalyticsManager.Instance.LogEvent( GlobalValue.EVENT_UNITY_SOCIAL_CHALLENGE_ACCEPTED, null );
 
         if ( status.opponents.Length > 1 )
         {
