@@ -26,7 +26,7 @@ public class AnalyticsManager : SingletonPersistent<AnalyticsManager> {
     public void CompletedPurchase(string ProductId, string CurrencyCode, int Quantity, double UnitPrice)
     {
         Tenjin.getInstance(GlobalValue.tenjinAPIKey).Transaction(ProductId, CurrencyCode, Quantity, UnitPrice, null, null, null);
-        GameAnalyticsSDK.GameAnalytics.NewBusinessEvent(CurrencyCode, (int)((double)(UnitPrice * Quantity) * 100), string.Empty, ProductId, string.Empty);
+        GameAnalyticsSDK.GameAnalytics.NewBusinessEvent(CurrencyCode, (int)(UnitPrice * Quantity * 100), string.Empty, ProductId, string.Empty);
         Analytics.Transaction(ProductId, (decimal)(Quantity * UnitPrice), CurrencyCode);
     }
 

@@ -134,7 +134,7 @@ public class LB_StandardHighScores : MonoBehaviour {
 
         // All three must hold: no voluntary ad last game, enough games counted, and an
         // interstitial already loaded. Otherwise go straight to the menu.
-        if (!GlobalValue.voluntaryAdShownLastGame && GlobalValue.forcedAdCounter >= (int)GlobalValue.maxGamesBeforeForcedAd && AdsManager.Instance.isInterstitialReady ())
+        if (!GlobalValue.voluntaryAdShownLastGame && GlobalValue.forcedAdCounter >= GlobalValue.maxGamesBeforeForcedAd && AdsManager.Instance.isInterstitialReady ())
         {
             // The counter restarts only when a forced ad is actually shown.
             GlobalValue.forcedAdCounter = 0;
@@ -154,7 +154,7 @@ public class LB_StandardHighScores : MonoBehaviour {
     {
         // The restart flag and the Menu state are set before the load so the next scene starts in
         // menu mode.
-        AnalyticsManager.Instance.LogEvent ((string)GlobalValue.LEADERBOARDS_UI_HOME, null);
+        AnalyticsManager.Instance.LogEvent (GlobalValue.LEADERBOARDS_UI_HOME, null);
 
         GlobalValue.isRestart = false;
         GameManager.CurrentState = GameManager.GameState.Menu;
@@ -167,11 +167,11 @@ public class LB_StandardHighScores : MonoBehaviour {
         // Must run before DidGetHighScore and UpdateUIText, which both read the leaderboard.
         _scoreManager.SetUpScores ();
         // This is a score from the player who just played.
-        finalGameScore = (ObscuredInt)CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt (GlobalValue.finalScore);
+        finalGameScore = ObscuredPrefs.GetInt (GlobalValue.finalScore);
         // Name from the previous entry, used to prefill the input field.
-        highScoreName = (ObscuredString)ScoreManager.LastHighScoreName;
+        highScoreName = ScoreManager.LastHighScoreName;
 
-        newHighScore = _scoreManager.DidGetHighScore ((int)finalGameScore);
+        newHighScore = _scoreManager.DidGetHighScore (finalGameScore);
  
 
         Debug.Log (">StandardHighScores.cs>This is a high score? " + newHighScore);
@@ -232,7 +232,7 @@ public class LB_StandardHighScores : MonoBehaviour {
         // A social username, when there is one, replaces the previous game's name.
         if (SocialCore.isSupported && GlobalValue.user != null && !string.IsNullOrEmpty (GlobalValue.user.username) && GlobalValue.user.username.Length > 0)
         {          
-            highScoreName = (ObscuredString)FormatUserName (GlobalValue.user.username);
+            highScoreName = FormatUserName (GlobalValue.user.username);
         }
 
         // this sets the text in the input field.
@@ -360,7 +360,7 @@ public class LB_StandardHighScores : MonoBehaviour {
  
 
        // Submitted before UpdateUIText so the new entry shows in the refreshed list.
-       _scoreManager.SubmitLocalScore ( playerName , (int)finalGameScore );
+       _scoreManager.SubmitLocalScore ( playerName , finalGameScore );
        ScoreManager.LastHighScoreName = playerName;
 
 		if (playerName.Length > 0) {
@@ -379,10 +379,10 @@ public class LB_StandardHighScores : MonoBehaviour {
         UpdateUIText ();
 
 		// Reset the finalScore in Playerprefs, which was set at the end of a game play session.
-		CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt (GlobalValue.finalScore, 0);
+		ObscuredPrefs.SetInt (GlobalValue.finalScore, 0);
 
         // From the CodeStage API: Saves all your obscured values to a disk, works only if Auto Save is disabled. 
-        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.Save ();
+        ObscuredPrefs.Save ();
     }
 
 	/// <summary>

@@ -242,7 +242,7 @@ public class MenuManager : MonoBehaviour
 
 
         countdownTimer = Time.time + countDownSeconds;
-        countdownDisplay.text = ScoreManager.Instance.getScoreInTMSprite((int)countDownSeconds);
+        countdownDisplay.text = ScoreManager.Instance.getScoreInTMSprite(countDownSeconds);
         continueGamePopUp.SetActive (true);
 
         continueGamePopUpActive = true;

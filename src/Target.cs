@@ -35,7 +35,7 @@ public class Target : MonoBehaviour
         outerCircle.SetActive(true);
         Timer.SetActive(false);
         Flash.SetActive(false);
-        Points.SetActive(!(GameManager.CurrentState == GameManager.GameState.Tutorial));
+        Points.SetActive(GameManager.CurrentState != GameManager.GameState.Tutorial);
 
         setShieldImages();
     }
@@ -157,24 +157,24 @@ public class Target : MonoBehaviour
             return;
         }
 
-        if ((bool)RotateLeft) {
+        if (RotateLeft) {
             Sprite oldSprite = RotateLeft.GetComponent<SpriteRenderer>().sprite;
             RotateLeft.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName(oldSprite.name);
         }
 
-        if ((bool)RotateLeft2)
+        if (RotateLeft2)
         {
             Sprite oldSprite = RotateLeft2.GetComponent<SpriteRenderer>().sprite;
             RotateLeft2.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName (oldSprite.name);
         }
 
-        if ((bool)RotateRight)
+        if (RotateRight)
         {
             Sprite oldSprite = RotateRight.GetComponent<SpriteRenderer>().sprite;
             RotateRight.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName (oldSprite.name);
         }
 
-        if ((bool)RotateRight2)
+        if (RotateRight2)
         {
             Sprite oldSprite = RotateRight2.GetComponent<SpriteRenderer>().sprite;
             RotateRight2.GetComponent<SpriteRenderer>().sprite = GameManager.Instance.GetShieldSpriteForName (oldSprite.name);

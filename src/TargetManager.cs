@@ -107,7 +107,7 @@ public class TargetManager : MonoBehaviour
 		// change position x value
 		Vector3 relativePosition = new Vector3 (Random.Range(minX, maxX), lastTargetYPos, 0f);
 
-		GameObject target = (GameObject)Instantiate (getNextTarget(), relativePosition, Quaternion.identity);
+		GameObject target = Instantiate (getNextTarget(), relativePosition, Quaternion.identity);
 
 		setShrink (target.GetComponent<Target> (), true);		
 

@@ -67,7 +67,7 @@ public class UnitySocialIntegrationController : MonoBehaviour
 
         if ( status.metadata.ContainsKey( "ChallengeType" ) )
         {
-            GlobalValue.challengeType = (GameManager.HeyPlayChallenge)(System.Convert.ToInt32( status.metadata["ChallengeType"] ));
+            GlobalValue.challengeType = (GameManager.HeyPlayChallenge)System.Convert.ToInt32( status.metadata["ChallengeType"] );
         }
 
         GlobalValue.isChallengeMode = true;
