@@ -43,8 +43,7 @@ public class CameraFollow : MonoBehaviour {
         if (GameManager.CurrentState == GameManager.GameState.Dead)
         {
             // After death, the orthographic size eases toward 3.5 by the same fraction each step.
-            float newSize = Mathf.Lerp(cam.orthographicSize, 3.5f, smooth);
-            cam.orthographicSize = newSize;
+            cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, 3.5f, smooth);
         }
         // Both effects play only while Playing and stop in any other state. The null checks make
         // each one optional.

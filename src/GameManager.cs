@@ -388,9 +388,7 @@ public class GameManager : SingletonPersistent<GameManager> {
         float width = (topLeft - bottomLeft).magnitude;
         float height = (topRight - topLeft).magnitude;
 
-        Vector2 screenSize = new Vector2(width, height);
-
-        return screenSize;
+        return new Vector2(width, height);
     }
 
 

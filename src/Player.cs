@@ -94,8 +94,7 @@ public class Player : MonoBehaviour
     private void LookAtTarget()
     {
 
-        Vector3 angle;
-        angle = target.position - transform.position;
+        Vector3 angle = target.position - transform.position;
 
         float rotation = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg;
 

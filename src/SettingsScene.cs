@@ -50,8 +50,7 @@ public class SettingsScene : MonoBehaviour
             MoreAppsButton.SetActive(false);
         }
 
-        string VersionNumberString = Application.version;
-        VersionNumber.text = VersionNumberString;
+        VersionNumber.text = Application.version;
 
         if (SocialCore.isSupported)
         {
@@ -206,16 +205,14 @@ public class SettingsScene : MonoBehaviour
     public void SaveStartScore()
     {
         // Debug mode test field, reset scores after stats have been read
-        int newstartScore = int.Parse(startScoreInputField.text);
-        GlobalValue.continueScore = newstartScore;
+        GlobalValue.continueScore = int.Parse(startScoreInputField.text);
         GameManager.Instance.Restart();
     }
 
     public void SaveTimeout()
     {
 
-        float newTimeOut = (float)decimal.Parse(timeoutInputField.text);
-        GlobalValue.timerBase = newTimeOut;
+        GlobalValue.timerBase = (float)decimal.Parse(timeoutInputField.text);
     }
 
     private void refreshDifficultyToggle()
@@ -260,8 +257,7 @@ public class SettingsScene : MonoBehaviour
 
     public void SupportButtonPressed()
     {
-        string subject = "mailto:" + GlobalValue.mailTo + "?subject=" + GlobalValue.mailSubject + "&body=Add%20your%20support%20question%20here";
-        Application.OpenURL(subject);
+        Application.OpenURL("mailto:" + GlobalValue.mailTo + "?subject=" + GlobalValue.mailSubject + "&body=Add%20your%20support%20question%20here");
     }
 
     void HandleInitialized(bool success)

@@ -189,9 +189,8 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 
 	private AudioClip getRandomAmbient(string lastAmbient) {
 
-		AudioClip ambientClip;
 		AudioClip[] ambients = ambientEasy.ToList().Concat(ambientHard.ToList()).ToArray();
-		ambientClip = ambients[UnityEngine.Random.Range(0, ambients.Length)];
+		AudioClip ambientClip = ambients[UnityEngine.Random.Range(0, ambients.Length)];
 
 		if (ambientClip.name == lastAmbient) {
 			ambientClip = getRandomAmbient(ambientClip.name);
@@ -201,8 +200,7 @@ public class SoundManager : SingletonPersistent<SoundManager> {
 
 	private AudioClip[] getArrayOfBackgroundMusic()
 	{
-		AudioClip[] backgroundMusic = menuMusics.ToList().Concat(gameMusics.ToList()).ToArray();
-		return backgroundMusic;
+		return menuMusics.ToList().Concat(gameMusics.ToList()).ToArray();
 	}
 
 	#region PlaySfxMethods

@@ -179,8 +179,7 @@ public class TargetManager : MonoBehaviour
 
 		// Else: it's in between the range so
 		// subtract the bonus seconds to totalTimerLength
-		var totalTimerLength = timerBase + (timerDeductRangeEnd - GameManager.Score) * (timerExtra / (timerDeductRangeEnd - timerDeductRangeStart));
-		return totalTimerLength;
+		return timerBase + (timerDeductRangeEnd - GameManager.Score) * (timerExtra / (timerDeductRangeEnd - timerDeductRangeStart));
 	}
 
 	public string GetShieldNameForLevelTypeAndSize(string shieldType, string shieldSize)
