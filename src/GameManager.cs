@@ -383,10 +383,10 @@ public class GameManager : SingletonPersistent<GameManager> {
     {
         Camera theCam = Camera.main;
         Vector2 bottomLeft = theCam.ViewportToWorldPoint(new Vector3(0, 0, theCam.nearClipPlane));
-        Vector2 topLeft = theCam.ViewportToWorldPoint(new Vector3(1, 0, theCam.nearClipPlane));
+        Vector2 bottomRight = theCam.ViewportToWorldPoint(new Vector3(1, 0, theCam.nearClipPlane));
         Vector2 topRight = theCam.ViewportToWorldPoint(new Vector3(1, 1, theCam.nearClipPlane));
-        float width = (topLeft - bottomLeft).magnitude;
-        float height = (topRight - topLeft).magnitude;
+        float width = (bottomRight - bottomLeft).magnitude;
+        float height = (topRight - bottomRight).magnitude;
 
         return new Vector2(width, height);
     }

@@ -328,9 +328,9 @@ public class Player : MonoBehaviour
 
     }
 
-    public void TutorialPlanetShrinkDeath(GameObject Timer)
+    public void TutorialPlanetShrinkDeath(GameObject timer)
     {
-        Timer currentTimer = Timer.GetComponent<Timer>();
+        Timer currentTimer = timer.GetComponent<Timer>();
         StartCoroutine(playTimeoutDeathFx());
         StartCoroutine(ContinueTutorialAfterPlanetShrinkDeath(currentTimer));
 
@@ -400,8 +400,8 @@ public class Player : MonoBehaviour
 
     public void Hidden(bool isHidden)
     {
-        Renderer[] r = gameObject.GetComponentsInChildren<Renderer>();
-        foreach (Renderer rend in r)
+        Renderer[] renderers = gameObject.GetComponentsInChildren<Renderer>();
+        foreach (Renderer rend in renderers)
         {
             rend.enabled = !isHidden;
         }

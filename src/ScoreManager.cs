@@ -11,7 +11,7 @@ public class ScoreManager : SingletonPersistent<ScoreManager>
 {
     ObscuredString mUserScoreKey = GlobalValue.highScoreKey;
     ObscuredString mUserLastScoreKey = GlobalValue.lastScoreKey;
-    ObscuredString mUserTotalGamesPlayed = GlobalValue.totalGamesPlayed;
+    ObscuredString mUserTotalGamesPlayedKey = GlobalValue.totalGamesPlayed;
 
     private string mLastHighScoreName;
     public static string LastHighScoreName { get { return Instance.mLastHighScoreName; } set { Instance.mLastHighScoreName = value; } }
@@ -58,14 +58,14 @@ public class ScoreManager : SingletonPersistent<ScoreManager>
 
     public void newGame()
     {
-        int globalGamesPlayed = ObscuredPrefs.GetInt (mUserTotalGamesPlayed, 0);
+        int globalGamesPlayed = ObscuredPrefs.GetInt (mUserTotalGamesPlayedKey, 0);
         globalGamesPlayed++;
-        ObscuredPrefs.SetInt (mUserTotalGamesPlayed, globalGamesPlayed);
+        ObscuredPrefs.SetInt (mUserTotalGamesPlayedKey, globalGamesPlayed);
     }
 
     public int getTotalGamesPlayed()
     {
-        return ObscuredPrefs.GetInt (mUserTotalGamesPlayed, 0);
+        return ObscuredPrefs.GetInt (mUserTotalGamesPlayedKey, 0);
     }
 
     public string getScoreInTMSprite(int score)

@@ -131,15 +131,15 @@ public class TargetManager : MonoBehaviour
 	/// </summary>
 	/// <returns>The next target.</returns>
     private GameObject getNextTarget() {
-        int count = 0;
+        int scoreOffset = 0;
 
         if (ObscuredPrefs.GetBool(GlobalValue.difficulty) || GlobalValue.challengeType == GameManager.HeyPlayChallenge.BEATMYHARDSCORE) {
             // Game Difficulty is set to 'Hard' - push target groups over 100 points
 			difficultyOffset = 1.0f;
-			count = 100;
+			scoreOffset = 100;
 		}
 
-		long totScore = GameManager.Score + count;
+		long totScore = GameManager.Score + scoreOffset;
 
 		if (totScore <= targetGroupOneLevelMax) {
 			return TGroup1 [Random.Range (0, TGroup1.Length)];

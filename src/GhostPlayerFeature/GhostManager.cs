@@ -469,12 +469,12 @@ namespace GhostPlayerFeature
                 this.m_ReplayManager = new AggregatedReplayingManager(this);
             }
 
-            foreach(var test in s_FakeMap)
+            foreach(var fake in s_FakeMap)
             {
-                var player = GetPlayer(test.Key);
+                var player = GetPlayer(fake.Key);
                 if( player != null )
                 {
-                    foreach( var sub in test.Value.subscriptions)
+                    foreach( var sub in fake.Value.subscriptions)
                     {
                         player.Subscribe(sub.Key, sub.Value);
                     }
