@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the game-over jobs rest on, through the game's own classes in a fresh world.
+// The rules that play and game over rest on, through the game's own classes in a fresh world.
 [Collection("World")]
 public class GameRulesTests
 {

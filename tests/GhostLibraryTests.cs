@@ -1,4 +1,4 @@
-// Issue 5 jobs i and j: the ghost library's calls (recording, replay, players, fallback, byte formats,
+// The ghost library's calls (recording, replay, players, fallback, byte formats,
 // SimpleCollector) and UTNotifications.JSON.Parse.
 using System;
 using System.Collections.Generic;

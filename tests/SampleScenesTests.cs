@@ -1,4 +1,4 @@
-// Issue 5's sample screens (jobs a-h), run through the host's sample scenes and typed commands.
+// The sample screens, run through the host's sample scenes and typed commands.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

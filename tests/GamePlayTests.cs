@@ -5,9 +5,9 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// Issue 3, jobs a-e: the game run from the host's start with typed commands.
+// The game run from the host's start with typed commands: launch, menu, tutorial, play and deaths.
 [Collection("World")]
-public class GameJobsTests
+public class GamePlayTests
 {
     // a launch with the tutorial done (and hard difficulty if asked), then Play
     static void NewGame(bool hard = false)

@@ -1,4 +1,4 @@
-// Issue 4's social jobs a-d, run through the host's scenes and commands on the Unity Social stand-in.
+// The game's social paths, run through the host's scenes and commands on the Unity Social stand-in.
 using System.Linq;
 using System.Text.RegularExpressions;
 using GhostPlayerFeature;
@@ -6,7 +6,7 @@ using UnitySocial;
 using Xunit;
 
 [Collection("World")]
-public class SocialJobsTests
+public class SocialTests
 {
     // one game from the menu: land `taps` times, let the planet time out, say no to the continue
     // offer, enter the prefilled name when asked, and back to the menu

@@ -4,9 +4,9 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-// Issue 3 jobs f–j, through the host's scenes and typed commands.
+// Game over, continue, leaderboards, settings and pause, through the host's scenes and typed commands.
 [Collection("World")]
-public class GameOverJobsTests
+public class GameOverTests
 {
     // plays from the menu, lands until points are scored, then waits on that planet for the
     // time-out death and the continue popup (a rewarded video is ready after launch)
@@ -30,7 +30,7 @@ public class GameOverJobsTests
     }
 
     [Fact]
-    public void F_GameOverSavesScoresOffersContinueThenNameEntryOrGameOver()
+    public void GameOverSavesScoresOffersContinueThenNameEntryOrGameOver()
     {
         Harness.Launch();
         int score = ScoreAndTimeOut();
@@ -66,7 +66,7 @@ public class GameOverJobsTests
     [InlineData("click Yes")]
     [InlineData("click No")]
     [InlineData("wait 7.5")]
-    public void G_ContinueYesRestartsWithTheScoreNoOrTimeOutEndsTheGame(string answer)
+    public void ContinueYesRestartsWithTheScoreNoOrTimeOutEndsTheGame(string answer)
     {
         Harness.Launch();
         int score = ScoreAndTimeOut();
@@ -89,7 +89,7 @@ public class GameOverJobsTests
     }
 
     [Fact]
-    public void H_LeaderboardsTakeNamesRankThemShareAndForceAnAdAfterEnoughGames()
+    public void LeaderboardsTakeNamesRankThemShareAndForceAnAdAfterEnoughGames()
     {
         Harness.Launch();
         GlobalValue.user = null; // not signed in: no social name to prefill
@@ -121,7 +121,7 @@ public class GameOverJobsTests
     }
 
     [Fact]
-    public void I_SettingsButtonsDoTheirWork()
+    public void SettingsButtonsDoTheirWork()
     {
         Harness.Launch();
         Harness.Do("click Settings", "wait 0.1");
@@ -157,7 +157,7 @@ public class GameOverJobsTests
     }
 
     [Fact]
-    public void J_PauseSendsGamesPlayedAndResumeReconnects()
+    public void PauseSendsGamesPlayedAndResumeReconnects()
     {
         Harness.Launch();
         Harness.Do("click Play", "quit");
