@@ -1,4 +1,4 @@
-// The player's part (DESIGN.md section 4): placeholder art and sound, the launch, scene loads and
+// The player's part: placeholder art and sound, the launch, scene loads and
 // the typed commands.
 using System;
 using System.Collections.Generic;

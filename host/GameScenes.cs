@@ -1,4 +1,4 @@
-// The game's scenes (DESIGN.md section 4): the objects each scene's scripts read, with their
+// The game's scenes: the objects each scene's scripts read, with their
 // components, tags, colliders and references, and the managers of a launch.
 using GhostPlayerFeature;
 using TMPro;

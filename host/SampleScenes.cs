@@ -1,4 +1,4 @@
-// Scene builders for the library sample screens (DESIGN.md section 4): the objects, components and
+// Scene builders for the library sample screens: the objects, components and
 // button wiring each sample's scripts read.
 using GhostPlayerFeature;
 using UnityEngine;
